@@ -1,0 +1,13 @@
+using System;
+
+namespace FieldDataServer.ManagementContract
+{
+    [Flags]
+    public enum AccessRights
+    {
+        NoAccess,
+        Read,
+        Write,
+        ReadNWrite
+    }
+}

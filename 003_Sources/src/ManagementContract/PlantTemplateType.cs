@@ -1,0 +1,10 @@
+namespace FieldDataServer.ManagementContract
+{
+    public enum PlantTemplateType
+    {
+        Segnetics,
+        Owen02,
+        Owen04,
+        User
+    }
+}

@@ -1,0 +1,8 @@
+namespace FieldDataServer.ManagementContract
+{
+    public enum QualityEnum
+    {
+        Good,
+        Bad
+    }
+}

@@ -1,0 +1,9 @@
+namespace ManagementPanel
+{
+    public class DataResult
+    {
+        public bool HasResult { get; set; }
+
+        public DataValue[] DataValues { get; set; }
+    }
+}

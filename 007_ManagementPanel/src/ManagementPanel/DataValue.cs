@@ -1,0 +1,8 @@
+namespace ManagementPanel
+{
+    public class DataValue
+    {
+        public string Name { get; set; }
+        public object Value { get; set; }
+    }
+}

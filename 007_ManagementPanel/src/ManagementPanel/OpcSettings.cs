@@ -1,0 +1,7 @@
+namespace ManagementPanel
+{
+    public class OpcSettings
+    {
+        public string Name { get; set; }
+    }
+}

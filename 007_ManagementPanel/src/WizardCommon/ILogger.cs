@@ -1,0 +1,7 @@
+namespace ManagementPanel.WizardCommon
+{
+    public interface ILogger
+    {
+        void Write(string message);
+    }
+}

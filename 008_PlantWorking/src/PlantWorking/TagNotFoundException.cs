@@ -1,0 +1,6 @@
+namespace PlantWorking
+{
+    public class TagNotFoundException: TagOperationBaseException
+    {
+    }
+}
