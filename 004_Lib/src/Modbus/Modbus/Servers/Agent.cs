@@ -45,6 +45,7 @@ namespace Modbus.Servers
                     var okAdu = new AduIp
                     {
                         SessionId = request.SessionId,
+                        UnitId = request.UnitId,
                         Pdu = response.GetPdu()
                     };
                     var bytes = okAdu.GetBytes();

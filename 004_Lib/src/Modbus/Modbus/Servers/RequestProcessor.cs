@@ -205,7 +205,7 @@ namespace Modbus.Servers
             var currentData = dev.ReadHoldingRegisters(request.Address, 1);
             int data = currentData[0];
             data &= request.AndMask;
-            data |= request.OrMask;
+            data |= request.OrMask & ~request.AndMask;
             dev.WriteSingleRegister(request.Address, (ushort)data);
 
             return new MaskWriteRegisterResponse

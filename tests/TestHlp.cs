@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO.Ports;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Modbus;
+
+namespace Tests
+{
+    public static class TestHlp
+    {
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>
+    /// Two ends of a serial line in memory: what one end writes, the other reads, and its DataReceived is raised.
+    /// </summary>
+    public class LoopSerialPort : ISerialPort, IStream
+    {
+        private readonly BlockingCollection<byte> _input = new BlockingCollection<byte>();
+        public LoopSerialPort Other { get; private set; }
+
+        public static LoopSerialPort[] Pair()
+        {
+            var a = new LoopSerialPort();
+            var b = new LoopSerialPort { Other = a };
+            a.Other = b;
+            return new[] { a, b };
+        }
+
+        public event EventHandler<SerialDataReceivedEventArgs> DataReceived;
+        public bool IsOpen { get; private set; }
+        public IStream BaseStream { get { return this; } }
+        public int ReadTimeOut { get { return 300; } }
+        public void Open() { IsOpen = true; }
+        public void Close() { IsOpen = false; }
+        public void Dispose() { }
+        public void DiscardInBuffer() { byte b; while (_input.TryTake(out b)) { } }
+
+        public void Write(byte[] buffer, int offset, int count)
+        {
+            foreach (var b in buffer.Skip(offset).Take(count)) Other._input.Add(b);
+            var handler = Other.DataReceived;
+            if (handler != null) handler(Other, null);
+        }
+
+        public int ReadByte()
+        {
+            byte b;
+            if (!_input.TryTake(out b, ReadTimeOut)) throw new TimeoutException();
+            return b;
+        }
+
+        public int Read(byte[] buffer, int offset, int count)
+        {
+            var n = 0;
+            byte b;
+            while (n < count && _input.TryTake(out b, n == 0 ? 50 : 0)) buffer[offset + n++] = b;
+            return n;
+        }
+    }
+}
