@@ -59,18 +59,18 @@ namespace ModbusWorking
 
         private Dictionary<StopBits, System.IO.Ports.StopBits> sb = new Dictionary<StopBits, System.IO.Ports.StopBits>
         { 
-            { StopBits.none, System.IO.Ports.StopBits.None },
-            { StopBits.one, System.IO.Ports.StopBits.One },
-            { StopBits.onePointFive, System.IO.Ports.StopBits.OnePointFive },
-            { StopBits.two, System.IO.Ports.StopBits.Two } 
+            { StopBits.None, System.IO.Ports.StopBits.None },
+            { StopBits.One, System.IO.Ports.StopBits.One },
+            { StopBits.OnePointFive, System.IO.Ports.StopBits.OnePointFive },
+            { StopBits.Two, System.IO.Ports.StopBits.Two } 
         };
 
         private Dictionary<Parity, System.IO.Ports.Parity> p = new Dictionary<Parity, System.IO.Ports.Parity>
         { 
-            { Parity.none, System.IO.Ports.Parity.None },
-            { Parity.even, System.IO.Ports.Parity.Even },
-            { Parity.odd, System.IO.Ports.Parity.Odd },
-            { Parity.mark, System.IO.Ports.Parity.Mark }
+            { Parity.None, System.IO.Ports.Parity.None },
+            { Parity.Even, System.IO.Ports.Parity.Even },
+            { Parity.Odd, System.IO.Ports.Parity.Odd },
+            { Parity.Mark, System.IO.Ports.Parity.Mark }
         };
     }
 }

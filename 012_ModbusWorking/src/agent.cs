@@ -127,16 +127,16 @@ namespace ModbusWorking
         {
             switch (region)
             {
-                case ModbusRegionEnum.Coil:
+                case ModbusRegionEnum.Coils:
                     return new ReadCoilsRequest();
 
-                case ModbusRegionEnum.DiscretInput:
+                case ModbusRegionEnum.DiscreteInputs:
                     return new ReadDiscreteInputsRequest();
 
-                case ModbusRegionEnum.InputRegister:
+                case ModbusRegionEnum.InputRegisters:
                     return new ReadInputRegistersRequest();
 
-                case ModbusRegionEnum.HoldingRegister:
+                case ModbusRegionEnum.HoldingRegisters:
                     return new ReadHoldingRegistersRequest();
                 default:
                     throw new NotSupportedException("Данный тип запроса не поддерживается");

@@ -1,6 +1,5 @@
 using FieldDataServer;
 using FieldDataServer.Common;
-using FieldDataServer.DeviceSegnetics;
 using FieldDataServer.ManagementContract;
 using FieldDataServiceContract;
 using System;
@@ -84,7 +83,7 @@ namespace PlantWorking
       }
       catch (PlantAlreadyExistedException ex)
       {
-        ExceptionHlp.OperationFaultException("CreatePlant", $"Установка с именем {ex.PlantName} уже существует");
+        throw ExceptionHlp.OperationFaultException("CreatePlant", $"Установка с именем {ex.PlantName} уже существует");
       }
     }
 
@@ -108,7 +107,7 @@ namespace PlantWorking
       }
       catch (PlantAlreadyExistedException ex)
       {
-        ExceptionHlp.OperationFaultException("CreatePlant", $"Установка с именем {ex.PlantName} уже существует");
+        throw ExceptionHlp.OperationFaultException("CreatePlant", $"Установка с именем {ex.PlantName} уже существует");
       }
     }
 
@@ -127,7 +126,7 @@ namespace PlantWorking
       }
       catch (KeyNotFoundException)
       {
-        ExceptionHlp.OperationFaultException("GetTagDescriptions",
+        throw ExceptionHlp.OperationFaultException("GetTagDescriptions",
           "Не удалось найти Plant " + plantDescription.Name + "(Id = " + plantDescription.Id + ")");
 
         return null;
@@ -257,7 +256,7 @@ namespace PlantWorking
       var description = plant.GetDescription();
 
       //Недопустимый переход 
-      if (description.State != PlantDescription.StateEnum.Sample)
+      if (description.State != PlantDescription.StateEnum.Started)
         throw ExcptnHlp.OperationFaultException("Stop", "Плант-пакет невозможно перевести в состояние \"ReadyToStart\"");
 
       var tagSource = plant.TagSource;
@@ -272,7 +271,7 @@ namespace PlantWorking
     public void StopStartedPlants()
     {
       var startedPlants = Plants.Values.Select(plant => plant.GetDescription())
-        .Where(plant => plant.State == PlantDescription.StateEnum.Sample)
+        .Where(plant => plant.State == PlantDescription.StateEnum.Started)
         .ToArray();
 
       foreach (var plant in startedPlants) Stop(plant);
@@ -423,7 +422,7 @@ namespace PlantWorking
       foreach (dynamic command in commands)
       {
         ExecuteCommand(plantId, command);
-        if (complexCommand.ExecuteMode == ExecuteModeEnum.Sequential) Thread.Sleep(1000);
+        if (complexCommand.ExecuteMode == ExecuteModeEnum.Sequentially) Thread.Sleep(1000);
       }
     }
 

@@ -27,13 +27,13 @@ namespace PlantWorking
                              Id = Id,
                              Name = Name,
                              SvTags = SvTags,
-                             State = PlantDescription.StateEnum.Undefined
+                             State = PlantDescription.StateEnum.DataSourceBindingNeeded
                          };
 
             if (TagSource == null)
                 return pd;
 
-            pd.State = PlantDescription.StateEnum.WithoutBindings;
+            pd.State = PlantDescription.StateEnum.ParameterBindingNeeded;
             pd.TagSource = TagSource;
             pd.Bindings = Bindings.Values.ToArray();
 
@@ -41,8 +41,8 @@ namespace PlantWorking
                 return pd;
 
             pd.State = IsStarted 
-                           ? PlantDescription.StateEnum.WorkedIn
-                           : PlantDescription.StateEnum.Stapped;
+                           ? PlantDescription.StateEnum.Started
+                           : PlantDescription.StateEnum.ReadyToStart;
 
             return pd;
         }
@@ -85,7 +85,7 @@ namespace PlantWorking
                                 SvTags = source.SvTags,
                                 Bindings = new SerializableDictionary<Guid, ParameterBinding>(source
                                     .Bindings.ToDictionary(bndng => bndng.OutTagId)),
-                                IsStarted = source.State == PlantDescription.StateEnum.WorkedIn
+                                IsStarted = source.State == PlantDescription.StateEnum.Started
                             };
 
             return plant;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FieldDataServer.ManagementContract;
-using Utils.Extensions;
 
 namespace PlantWorking
 {
@@ -41,7 +40,7 @@ namespace PlantWorking
 					{PlantTemplateType.Segnetics, GetDefaultSegneticsTagDescriptions},
 					{PlantTemplateType.Owen02, GetDefaultOwen02TagDescriptions},
 					{PlantTemplateType.Owen04, GetDefaultOwen04TagDescriptions},
-					{PlantTemplateType.Empty, GetEmptyTagDescriptions},
+					{PlantTemplateType.User, GetEmptyTagDescriptions},
 				};
 
 		public static SvTagDescription[] GetDefaultSegneticsTagDescriptions()

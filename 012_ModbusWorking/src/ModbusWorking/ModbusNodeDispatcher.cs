@@ -151,13 +151,13 @@ namespace ModbusWorking
 
             switch (tagDescription.ModbusRegion)
             {
-                case ModbusRegionEnum.HoldingRegister:
+                case ModbusRegionEnum.HoldingRegisters:
                     request = new WriteMultipleRegistersRequest()
                                   {
                                       Values = GetRegisters(tagDescription.ValueType, value)
                                   };
                     break;
-                case ModbusRegionEnum.Coil:
+                case ModbusRegionEnum.Coils:
                     request = new WriteMultipleCoilsRequest { Values = new[] { (bool)value } };
                     break;
                 default:

@@ -1,16 +1,13 @@
-using Modbus.Device;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using ModbusWorking.ModbusCommand;
 using FieldDataServer;
 using FieldDataServer.Common;
 using FieldDataServer.ManagementContract;
 using ModbusWorking;
 using Utils;
 using System.IO.Ports;
-using FieldDataServer.Security;
 
 
 namespace ModbusWorking
@@ -391,7 +388,7 @@ namespace ModbusWorking
                     mapValues = agent.Read(map);
                 }
                 var tagValues = _modbusHlp.GetTagValues(device.TagDescriptions, mapValues);
-                return tagValues.All(tagValue => tagValue.Quality != QualityEnum.BAD);
+                return tagValues.All(tagValue => tagValue.Quality != QualityEnum.Bad);
             }
             catch (Exception)
             {
@@ -414,7 +411,7 @@ namespace ModbusWorking
                                 StartAddress = 0xA004,
                                 Name = "SCo_Код (SCADA)",
                                 ValueType = "Int32",
-                                ModbusRegion = FieldDataServer.ManagementContract.ModbusRegionEnum.READ_BLOCK
+                                ModbusRegion = FieldDataServer.ManagementContract.ModbusRegionEnum.InputRegisters
                             }
                         }
                 };
@@ -425,7 +422,7 @@ namespace ModbusWorking
                     mapValues = agent.Read(map);
                 }
                 var tagValues = _modbusHlp.GetTagValues(device.TagDescriptions, mapValues);
-                return tagValues.All(tagValue => tagValue.Quality != QualityEnum.BAD);
+                return tagValues.All(tagValue => tagValue.Quality != QualityEnum.Bad);
             }
             catch (Exception)
             {
@@ -492,9 +489,9 @@ namespace ModbusWorking
             {
                 case PlantTemplateType.Segnetics:
                     return GetStandartTagList(Guid.Parse("{C93BE425-0C6F-4EEA-8704-CB6EA624308E}"));
-                case PlantTemplateType.OwenTrm133M02:
+                case PlantTemplateType.Owen02:
                     return GetStandartTagList(Guid.Parse("{D3305F27-9645-4096-8FDE-7E95B561B59D}"));
-                case PlantTemplateType.OwenTrm133M04:
+                case PlantTemplateType.Owen04:
                     return GetStandartTagList(Guid.Parse("{34F58A38-8771-4F59-ABB6-3F8A038662BF}"));
                 default:
                     return null;
@@ -531,7 +528,7 @@ namespace ModbusWorking
 
         bool CheckAnyDeviceInWork(NodeBase nodeBase)
         {
-            return nodeBase.DeviceDescriptions.Any(deviceDescription => deviceDescription.State == SubscriptionStateEnum.Start);
+            return nodeBase.DeviceDescriptions.Any(deviceDescription => deviceDescription.State == SubscriptionStateEnum.RunTime);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ModbusWorking
         /// <returns></returns>
         public static Map GetModbusMap(DeviceDescription device)
         {
-            var tags = device.TagDescriptions.Where(tag => tag.AccessRights.HasFlag(AccessRights.Server)).ToArray();
+            var tags = device.TagDescriptions.Where(tag => tag.AccessRights.HasFlag(AccessRights.Read)).ToArray();
             var map = new Map {DeviceAddress = device.Address};
             
             // Отправка что холдинги

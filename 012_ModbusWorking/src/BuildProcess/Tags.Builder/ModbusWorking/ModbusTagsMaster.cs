@@ -82,16 +82,16 @@ namespace ModbusWorking
             var electrodrivesPositionRegisters = GetTagsGroup(electrodrivesPosition, typeof(Int16).Name, 41099, 1, ModbusRegionEnum.InputRegisters);
             segneticsTagDescrs.AddRange(electrodrivesPositionRegisters);
 
-            segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCi_Уставка_t", "SCi_Уставка_h", "SCi_Уставка_CO2" }, typeof(float).Name, 41984, 2, ModbusRegionEnum.DiscreteRegisters));
-            segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCi_Уставка_tзл", "SCi_Уставка_ВГ", "SCi_Уставка_ВКЛ", "SCi_Уставка_РЗВ" }, typeof(Int16).Name, 41990, 1, ModbusRegionEnum.DiscreteRegisters));
+            segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCi_Уставка_t", "SCi_Уставка_h", "SCi_Уставка_CO2" }, typeof(float).Name, 41984, 2, ModbusRegionEnum.HoldingRegisters));
+            segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCi_Уставка_tзл", "SCi_Уставка_ВГ", "SCi_Уставка_ВКЛ", "SCi_Уставка_РЗВ" }, typeof(Int16).Name, 41990, 1, ModbusRegionEnum.HoldingRegisters));
             segneticsTagDescrs.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
                 Name = "SCi_Сброс аварии (XX)",
                 StartAddress = 42002,
                 ValueType = typeof(Int32).Name,
-                AccessRights = AccessRights.ReadWrite
+                AccessRights = AccessRights.ReadNWrite
             });
 
             return segneticsTagDescrs.ToArray();
@@ -109,12 +109,12 @@ namespace ModbusWorking
                 typeof (float).Name, new ushort[]{98, 110, 172, 180}, ModbusRegionEnum.InputRegisters));
 
             tagDescriptions.AddRange(GetTagsGroup(new[] { "Тек Сост", "Лето/Зима", "Тип охладителя" },
-                typeof(ushort).Name, new ushort[] { 336, 339, 342 }, ModbusRegionEnum.DiscreteRegisters));
+                typeof(ushort).Name, new ushort[] { 336, 339, 342 }, ModbusRegionEnum.HoldingRegisters));
 
             tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
                 Name = "Разреш Дост",
                 StartAddress = 511,
                 ValueType = typeof(ushort).Name
@@ -131,12 +131,12 @@ namespace ModbusWorking
                 typeof(float).Name, new ushort[] { 94, 150, 152 }, ModbusRegionEnum.InputRegisters));
 
             tagDescriptions.AddRange(GetTagsGroup(new[] { "Тек Сост", "Тип охладителя" },
-                typeof(ushort).Name, new ushort[] { 335, 342 }, ModbusRegionEnum.DiscreteRegisters));
+                typeof(ushort).Name, new ushort[] { 335, 342 }, ModbusRegionEnum.HoldingRegisters));
 
             tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
                 Name = "Пароль",
                 StartAddress = 511,
                 ValueType = typeof(ushort).Name
@@ -154,14 +154,14 @@ namespace ModbusWorking
 
             var tagDescriptions = new List<ModbusTagDescription>(60);
 
-            tagDescriptions.AddRange(GetTagsGroup("Сост ВУ{0}", version1Indexes, typeof(float), 0, 2, ModbusRegionEnum.DiscreteRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Безоп сост ВУ{0}", version1Indexes, typeof (float), 12, 2, ModbusRegionEnum.DiscreteRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Сост ВУ{0}", version1Indexes, typeof(float), 0, 2, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Безоп сост ВУ{0}", version1Indexes, typeof (float), 12, 2, ModbusRegionEnum.HoldingRegisters));
             tagDescriptions.AddRange(GetTagsGroup("Вход {0}", dr1Indexes, typeof(float), 24, 2, ModbusRegionEnum.InputRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Полоса Фильтра{0}", dr1Indexes, typeof (float), 40, 2, ModbusRegionEnum.DiscreteRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Полоса Фильтра{0}", dr1Indexes, typeof (float), 40, 2, ModbusRegionEnum.HoldingRegisters));
             tagDescriptions.AddRange(GetTagsGroup(new[]{ "Имя устройства", "Версия прошивки", "Версия Программы" },
                 typeof(String).Name + "[8]", 58, 8, ModbusRegionEnum.InputRegisters));
             tagDescriptions.AddRange(GetTagsGroup(new []{"Уставк Тпр ЗД", "Уставк Тпр ЗН", "Уставк Тпр Л", "Тзима/лето", "Тнач охл", "Тпрогр ВК" }, // 6 tags
-                typeof(float).Name, 82, 2, ModbusRegionEnum.DiscreteRegisters));
+                typeof(float).Name, 82, 2, ModbusRegionEnum.HoldingRegisters));
             tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
@@ -172,25 +172,25 @@ namespace ModbusWorking
                 ValueType = typeof(ushort).Name
             });
             tagDescriptions.AddRange(GetTagsGroup(new[]{"Логика Дискр Вх", "Пост Ф ДребКонт" }, // 2 tags
-                typeof(ushort).Name, 289, 1, ModbusRegionEnum.DiscreteRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", version1Indexes, typeof(ushort), 289, 1, ModbusRegionEnum.DiscreteRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Мин имп ШИМ ВУ{0}", version1Indexes, typeof(ushort), 297, 1, ModbusRegionEnum.DiscreteRegisters));
+                typeof(ushort).Name, 289, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", version1Indexes, typeof(ushort), 289, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Мин имп ШИМ ВУ{0}", version1Indexes, typeof(ushort), 297, 1, ModbusRegionEnum.HoldingRegisters));
              tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
-                AccessRights = AccessRights.ReadWrite,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
+                AccessRights = AccessRights.ReadNWrite,
                 Name = "Коррекция ХС",
                 StartAddress = 303,
                 ValueType = typeof(ushort).Name
             });
-            tagDescriptions.AddRange(GetTagsGroup("Тип датчика {0}", dr1Indexes, typeof(ushort), 304, 1, ModbusRegionEnum.DiscreteRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Пост Фильтра {0}", dr1Indexes, typeof(Int16), 312, 1, ModbusRegionEnum.DiscreteRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Тип датчика {0}", dr1Indexes, typeof(ushort), 304, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Пост Фильтра {0}", dr1Indexes, typeof(Int16), 312, 1, ModbusRegionEnum.HoldingRegisters));
 
             tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
                 AccessRights = AccessRights.Read,
                 Name = "Сост ВУ МР1",
                 StartAddress = 320,
@@ -199,7 +199,7 @@ namespace ModbusWorking
             tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
-                ModbusRegion = ModbusRegionEnum.DiscreteRegisters,
+                ModbusRegion = ModbusRegionEnum.HoldingRegisters,
                 AccessRights = AccessRights.Read,
                 Name = "Код Посл Ош",
                 StartAddress = 10303,
@@ -236,7 +236,7 @@ namespace ModbusWorking
                     StartAddress = address,
                     Id = _guidProvider.Next(),
                     ModbusRegion = region,
-                    AccessRights = AccessRights.ReadWrite
+                    AccessRights = AccessRights.ReadNWrite
                 };
             if (region == ModbusRegionEnum.InputRegisters ||
                 region == ModbusRegionEnum.DiscreteInputs)

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using FieldDataServer.ManagementContract;
+using FieldDataServiceContract;
+using Modbus.Servers;
+using ModbusDevice;
+using ModbusWorking;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A Modbus TCP device stand-in on a free loopback port, and a ModbusWorker with a node and a Segnetics device on it.
+    /// </summary>
+    public sealed class ModbusFixture : IDisposable
+    {
+        public static readonly Guid SegneticsList = Guid.Parse("{C93BE425-0C6F-4EEA-8704-CB6EA624308E}");
+        public MemoryDevice Device { get; } = new MemoryDevice(1);
+        public ServerTcp Server { get; }
+        public int Port { get; } = TestHlp.FreePort();
+
+        public ModbusFixture()
+        {
+            Server = new ServerTcp { IpAddress = "127.0.0.1", PortNumber = Port, Processor = new RequestProcessor(new IDevice[] { Device }) };
+            Server.Start();
+            SetInput(40993, BitConverter.GetBytes(21.5f));
+            SetInput(40972, BitConverter.GetBytes((short)58));
+            Device.DiscreteInputs[14336] = true;
+        }
+
+        public void SetInput(ushort address, byte[] littleEndian)
+        {
+            for (var i = 0; i < littleEndian.Length / 2; i++)
+                Device.InputRegisters[address + i] = BitConverter.ToUInt16(littleEndian, i * 2);
+        }
+
+        public TcpNodeDescription Node()
+        {
+            return new TcpNodeDescription { Address = BitConverter.ToUInt32(new byte[] { 127, 0, 0, 1 }, 0), Port = Port, Timeout = 1000, DeviceDescriptions = new DeviceDescription[0] };
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    public class ModbusWorkerTests : IClassFixture<ModbusFixture>
+    {
+        private readonly ModbusFixture _fx;
+
+        public ModbusWorkerTests(ModbusFixture fx)
+        {
+            _fx = fx;
+        }
+
+        [Fact]
+        public void DeviceOnTcpNodeIsReadWrittenAndPolled()
+        {
+            var worker = new ModbusWorker(new NodeBase[0]);
+            var nodeId = worker.AddNode(_fx.Node());
+            Assert.Equal(nodeId, worker.IfNodeExistGetId(_fx.Node()));
+            Assert.Throws<FaultException<OperationFault>>(() => worker.AddNode(_fx.Node()));
+
+            Assert.True(worker.CheckDeviceExistence(_fx.Node(), 1, ModbusFixture.SegneticsList));
+            Assert.False(worker.CheckDeviceExistence(_fx.Node(), 7, ModbusFixture.SegneticsList));
+
+            worker.AddDevice(nodeId, new DeviceDescription { Name = "Pixel", Address = 1, SupportGroupRequest = true }, ModbusFixture.SegneticsList);
+            var device = worker.GetAllDevices().Single();
+            Assert.True(worker.IsDeviceAlreadyAdded(nodeId, new DeviceDescription { Address = 1 }));
+
+            var values = worker.ReadDeviceStr(device.Id).ToDictionary(v => v.Name);
+            Assert.Equal("21.5", values["SCo_t_(наружная)"].Value);
+            Assert.Equal("58", values["SCo_Код (Состояние)"].Value);
+            Assert.Equal("True", values["SCo_Зима/~Лето"].Value);
+            Assert.Equal(QualityEnum.Good, values["SCo_t_(наружная)"].Quality);
+
+            var setPoint = device.TagDescriptions.Single(t => t.Name == "SCi_Уставка_t");
+            worker.Write(new ModbusTagValue<float> { DescriptionId = setPoint.Id, Value = 23.25f }, device);
+            Assert.Equal(23.25f, BitConverter.ToSingle(BitConverter.GetBytes(_fx.Device.HoldingRegisters[41984] | (uint)_fx.Device.HoldingRegisters[41985] << 16), 0));
+
+            Assert.True(worker.Start(device));
+            _fx.SetInput(40972, BitConverter.GetBytes((short)61));
+            Thread.Sleep(2500);
+            Dictionary<Guid, TagValueBase> cached;
+            Assert.True(worker.TryReadFromCash(device, out cached));
+            var state = device.TagDescriptions.Single(t => t.Name == "SCo_Код (Состояние)");
+            Assert.Equal((short)61, cached[state.Id].ValueBase);
+            worker.Stop(device);
+            Assert.False(worker.TryReadFromCash(device, out cached));
+            worker.Dispose();
+        }
+    }
+}
