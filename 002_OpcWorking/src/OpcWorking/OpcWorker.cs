@@ -212,7 +212,7 @@ namespace OpcWorking
                     String.Format("Не обнаружено подписки с Id : {0}", subscription.Id));
             }
             var actualSubscription = _opcSubscriptions[subscription.Id];
-            if (actualSubscription.State == ManagementContract.SubscriptionStateEnum.Started)
+            if (actualSubscription.State == ManagementContract.SubscriptionStateEnum.RunTime)
             {
                 throw ExcptnHlp.OperationFaultException("UpdateSubscription",
                     String.Format("Подписка {0} не может быть обновлена т.к. находится в состоянии {1}", 
@@ -272,8 +272,8 @@ namespace OpcWorking
             ItemValueResult[] results = ReadValuesBySubscription(opcSubscription, "ReadFromServer", subscription);
             //Отключяемся от сервера
             OpcServer actualServer = _servers[subscription.ServerName];
-            Disconnect(actualServer);
-            _servers.Remove(subscription.ServerName);
+            actualServer.CancelSubscription(opcSubscription);
+            if (actualServer.Subscriptions.Count == 0) Disconnect(actualServer);
             TagValue[] result = results.Select(OpcTagValueBase).ToArray();
             return result;
         }   
@@ -425,7 +425,7 @@ namespace OpcWorking
             cashSet.TagValues = results.Select(OpcTagValueBase).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
             opcSubscription.DataChanged += SubscriptionOnDataChanged;
 
-            subscriptionProject.State = ManagementContract.SubscriptionStateEnum.Started;
+            subscriptionProject.State = ManagementContract.SubscriptionStateEnum.RunTime;
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace OpcWorking
             // ReSharper restore ConditionIsAlwaysTrueOrFalse
             if (server.Subscriptions.Count == 0) Disconnect(server);
             DeleteSubscriptionFromCash(subscriptionProject.Id);
-            subscriptionProject.State = ManagementContract.SubscriptionStateEnum.Stopped;
+            subscriptionProject.State = ManagementContract.SubscriptionStateEnum.DesignTime;
         }
 
         public void Stop(ManagementContract.TagSource tagPackage)

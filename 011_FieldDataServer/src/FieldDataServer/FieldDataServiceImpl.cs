@@ -52,7 +52,7 @@ namespace FieldDataServer
         {
             return new Config
             {
-                SubscriptionProjects = _opcWorker.GetOpcSubscriptions(),
+                SubscriptionProjects = _opcWorker.GetOpcSubscriptions(null),
                 PlantDescriptions = _plantWorker.GetPlantDescriptions(),
                 MNodes = _modbusWorker.GetModbus().Nodes
             };

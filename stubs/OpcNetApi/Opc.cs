@@ -1,0 +1,71 @@
+// Stand-in for the OPC Foundation's OPC .NET API (OpcNetApi.dll, OpcNetApi.Com.dll): only the types and
+// members that OpcWorking calls, over OPC DA servers simulated in process (SimulatedServer.cs, OpcServers.xml).
+using System;
+using System.Linq;
+
+namespace Opc
+{
+    public class Specification
+    {
+        public static readonly Specification COM_DA_20 = new Specification();
+    }
+
+    public class ConnectData
+    {
+    }
+
+    public interface IRequest
+    {
+    }
+
+    public interface IDiscovery : IDisposable
+    {
+        Server[] GetAvailableServers(Specification specification, string host, ConnectData connectData);
+    }
+
+    [Serializable]
+    public class ItemIdentifier
+    {
+        public ItemIdentifier() { }
+        public ItemIdentifier(string itemName) { ItemName = itemName; }
+        public ItemIdentifier(string itemPath, string itemName) { ItemPath = itemPath; ItemName = itemName; }
+        public ItemIdentifier(ItemIdentifier source) : this(source.ItemPath, source.ItemName) { ClientHandle = source.ClientHandle; }
+
+        public string ItemName { get; set; }
+        public string ItemPath { get; set; }
+        public object ClientHandle { get; set; }
+        public object ServerHandle { get; set; }
+    }
+
+    [Serializable]
+    public abstract class Server : IDisposable
+    {
+        public string Name { get; set; }
+        public bool IsConnected { get; protected set; }
+        public abstract void Connect();
+        public abstract void Disconnect();
+
+        public void Dispose()
+        {
+            if (IsConnected) Disconnect();
+        }
+    }
+}
+
+namespace OpcCom
+{
+    /// <summary>
+    /// Lists the simulated servers as unconnected Opc.Da.Server objects.
+    /// </summary>
+    public class ServerEnumerator : Opc.IDiscovery
+    {
+        public Opc.Server[] GetAvailableServers(Opc.Specification specification, string host, Opc.ConnectData connectData)
+        {
+            return Opc.Da.SimulatedServer.All.Keys.Select(name => (Opc.Server)new Opc.Da.Server { Name = name }).ToArray();
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
