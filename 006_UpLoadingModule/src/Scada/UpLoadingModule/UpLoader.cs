@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cetus.UserSide.Contract;
 using FieldDataServer.ManagementContract;
-using Microsoft.Practices.Unity;
+using Unity;
 using Orion.UserSideContract;
 using SecurityModels;
 
