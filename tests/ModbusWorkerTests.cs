@@ -84,10 +84,11 @@ namespace Tests
 
             Assert.True(worker.Start(device));
             _fx.SetInput(40972, BitConverter.GetBytes((short)61));
-            Thread.Sleep(2500);
             Dictionary<Guid, TagValueBase> cached;
-            Assert.True(worker.TryReadFromCash(device, out cached));
             var state = device.TagDescriptions.Single(t => t.Name == "SCo_Код (Состояние)");
+            for (var i = 0; i < 100 && (!worker.TryReadFromCash(device, out cached) || !cached[state.Id].ValueBase.Equals((short)61)); i++)
+                Thread.Sleep(100);
+            Assert.True(worker.TryReadFromCash(device, out cached));
             Assert.Equal((short)61, cached[state.Id].ValueBase);
             worker.Stop(device);
             Assert.False(worker.TryReadFromCash(device, out cached));
