@@ -1,0 +1,27 @@
+using System;
+using System.ServiceModel;
+using System.Threading;
+
+namespace FieldDataServer
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Запуск сервера полевых данных: служба WCF с конечными точками из App.config
+        /// </summary>
+        private static void Main()
+        {
+            using (var fieldDataServer = FieldDataServerFactory.Create())
+            {
+                var host = new FieldDataServerHost(fieldDataServer);
+                host.Open();
+                foreach (var endpoint in host.Description.Endpoints)
+                    Console.WriteLine("{0}: {1}", endpoint.Contract.Name, endpoint.Address);
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+                stop.WaitOne();
+                host.Close();
+            }
+        }
+    }
+}
