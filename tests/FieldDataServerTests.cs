@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using FieldDataServer;
+using FieldDataServer.ManagementContract;
+using FieldDataServiceContract;
+using Modbus.Servers;
+using ModbusDevice;
+using UserSide;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The field data server as its program starts it (FieldDataServerFactory, FieldDataServerHost, endpoints from
+    /// App.config), with the device stand-in on a free port and the upper-level stand-in; configuration in a temporary folder.
+    /// </summary>
+    public sealed class FieldDataServerFixture : IDisposable
+    {
+        public ModbusFixture Modbus { get; } = new ModbusFixture();
+        public UserSideHost UpperLevel { get; } = UserSideHost.Start(15130);
+        public FieldDataServer.FieldDataServer Server { get; }
+        public IFieldDataServerManagement Management { get; }
+        public IFieldDataServer Fds { get; }
+        private readonly ServiceHost _host;
+
+        public FieldDataServerFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "fds-tests-" + Guid.NewGuid()));
+            Server = FieldDataServerFactory.Create();
+            _host = new FieldDataServerHost(Server);
+            _host.Open();
+            Management = new ChannelFactory<IFieldDataServerManagement>("management").CreateChannel();
+            Fds = new ChannelFactory<IFieldDataServer>("fds").CreateChannel();
+        }
+
+        public PlantDescription StartedPlant(string name, TagSource source, Func<SvTagDescription, ITagDescription, bool> matches)
+        {
+            Management.CreatePlant(new AddPlantDescriptionForm { PlantName = name, SelectedPlantTemplateDescription = new PlantTemplateDescription { PlantTemplateType = PlantTemplateType.Segnetics } });
+            var plant = Management.Bind(Management.GetPlantDescription(name), source);
+            Assert.Equal(PlantDescription.StateEnum.ParameterBindingNeeded, plant.State);
+            var bindings = plant.SvTags.SelectMany(sv => source.Tags.Where(tag => matches(sv, tag)).Select(tag => new ParameterBinding { OutTagId = sv.Id, InTagId = tag.Id })).ToArray();
+            plant = Management.Bind(plant, bindings);
+            Assert.Equal(PlantDescription.StateEnum.ReadyToStart, plant.State);
+            plant = Management.Start(plant);
+            Assert.Equal(PlantDescription.StateEnum.Started, plant.State);
+            return plant;
+        }
+
+        public Guid SvTagId(PlantDescription plant, string name)
+        {
+            return plant.SvTags.Single(t => t.Name == name).Id;
+        }
+
+        public void Dispose()
+        {
+            _host.Close();
+            Server.Dispose();
+            UpperLevel.Dispose();
+            Modbus.Dispose();
+        }
+    }
+
+    [CollectionDefinition("fds")]
+    public class FieldDataServerCollection : ICollectionFixture<FieldDataServerFixture>
+    {
+    }
+
+    [Collection("fds")]
+    public class FieldDataServerTests
+    {
+        private readonly FieldDataServerFixture _fx;
+
+        public FieldDataServerTests(FieldDataServerFixture fx)
+        {
+            _fx = fx;
+        }
+
+        [Fact]
+        public void PlantsOnModbusAndOpcAreReadWrittenSavedAndUploaded()
+        {
+            var management = _fx.Management;
+            var nodeId = management.AddNode(_fx.Modbus.Node());
+            management.AddDevice(nodeId, new DeviceDescription { Name = "Pixel", Address = 1, SupportGroupRequest = true }, ModbusFixture.SegneticsList);
+            var device = management.GetModbus().Nodes.Single().DeviceDescriptions.Single();
+            var modbusPlant = _fx.StartedPlant("ПВ-1", device, (sv, tag) => sv.Name.EndsWith("." + tag.Name));
+
+            Assert.Equal("21.5", _fx.Fds.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_t_(наружная)").Value);
+            Assert.Equal((short)58, _fx.Management.Read(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_Код (Состояние)").ValueBase);
+            _fx.Fds.WriteStr(modbusPlant.Id, new SvTagStringValue { DescriptionId = _fx.SvTagId(modbusPlant, "Request3.SCi_Уставка_t"), Value = "24.5", ValueType = "Single" });
+            Assert.Equal(24.5f, BitConverter.ToSingle(BitConverter.GetBytes(_fx.Modbus.Device.HoldingRegisters[41984] | (uint)_fx.Modbus.Device.HoldingRegisters[41985] << 16), 0));
+
+            var subscription = management.CreateOpcSubscription("Lectus.OPC.1", "Приток");
+            subscription.TagDescriptions = management.BrowseHierarchy("Lectus.OPC.1").SelectMany(branch => branch.SubTags)
+                .Select(t => new OpcTagDescription { Id = Guid.NewGuid(), Name = t.Name, Path = t.Path, ValueType = t.ValueType }).ToArray();
+            subscription = management.UpdateSubscription(subscription);
+            var opcPlant = _fx.StartedPlant("ПВ-2", subscription, (sv, tag) => sv.Name == tag.Name);
+            _fx.Fds.WriteStr(opcPlant.Id, new SvTagStringValue { DescriptionId = _fx.SvTagId(opcPlant, "Request3.SCi_Уставка_h"), Value = "55.5", ValueType = "Single" });
+            Assert.Equal("55.5", _fx.Fds.ReadStr(opcPlant.Id).Single(v => v.Name == "Request3.SCi_Уставка_h").Value);
+
+            var fault = Assert.Throws<FaultException<OperationFault>>(() => _fx.Fds.Read(Guid.NewGuid()));
+            Assert.Equal("ReadForPlant", fault.Detail.OperationName);
+
+            management.Save();
+            using (var reloaded = FieldDataServerFactory.Create())
+            {
+                Assert.Equal(new[] { PlantDescription.StateEnum.Started, PlantDescription.StateEnum.Started }, reloaded.GetPlantDescriptions().Select(p => p.State).ToArray());
+                Assert.Equal("24.5", reloaded.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request3.SCi_Уставка_t").Value);
+            }
+
+            management.UploadConfig(new UploadData { LoginData = new LoginData { Login = "engineer", Password = "secret" }, SiteName = "Школа 5", FieldDataserverName = "FDS-1" });
+            Assert.Equal(new[] { "ПВ-1", "ПВ-2" }, _fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits.Select(u => u.Name));
+        }
+    }
+}
