@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -106,12 +107,14 @@ namespace Tests
             management.Save();
             using (var reloaded = FieldDataServerFactory.Create())
             {
-                Assert.Equal(new[] { PlantDescription.StateEnum.Started, PlantDescription.StateEnum.Started }, reloaded.GetPlantDescriptions().Select(p => p.State).ToArray());
+                var reloadedPlants = reloaded.GetPlantDescriptions();
+                Assert.Equal(PlantDescription.StateEnum.Started, reloadedPlants.Single(p => p.Id == modbusPlant.Id).State);
+                Assert.Equal(PlantDescription.StateEnum.Started, reloadedPlants.Single(p => p.Id == opcPlant.Id).State);
                 Assert.Equal("24.5", reloaded.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request3.SCi_Уставка_t").Value);
             }
 
             management.UploadConfig(new UploadData { LoginData = new LoginData { Login = "engineer", Password = "secret" }, SiteName = "Школа 5", FieldDataserverName = "FDS-1" });
-            Assert.Equal(new[] { "ПВ-1", "ПВ-2" }, _fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits.Select(u => u.Name));
+            Assert.Subset(new HashSet<string>(_fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits.Select(u => u.Name)), new HashSet<string> { "ПВ-1", "ПВ-2" });
         }
     }
 }

@@ -5,6 +5,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Modbus;
+using Xunit;
+
+// Mono's configuration and WCF set-up are not safe to run from parallel tests
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {

@@ -147,7 +147,7 @@ namespace Opc.Da
         {
             request = null;
             var results = items.Select(Result).ToArray();
-            ThreadPool.QueueUserWorkItem(state => callback(requestHandle, results));
+            new Thread(() => callback(requestHandle, results)) { IsBackground = true }.Start();
         }
 
         internal void OnChanged(string itemName)

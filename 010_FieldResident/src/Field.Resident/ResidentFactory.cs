@@ -61,7 +61,7 @@ namespace FieldResident
 		    ChannelCleaner.CloseChannel(client);
 
 			var plantIds = plantDescriptions
-				.Where(p => p.State == PlantDescription.StateEnum.Enabled)
+				.Where(p => p.State == PlantDescription.StateEnum.Started)
 				.Select(plant => plant.Id)
 				.ToArray();
 

@@ -9,7 +9,7 @@ namespace ReceivePart
     {
         public enum CommandTypeEnum
         {
-            WriteByTag, Write, Pulse
+            None, WriteByTag, Write, Pulse
         }
 
         [DataMember]

@@ -1,0 +1,21 @@
+using System;
+using System.Threading;
+
+namespace FieldResident
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Запуск резидента: опрос установок сервера полевых данных и обмен с кэшем
+        /// </summary>
+        private static void Main()
+        {
+            var resident = ResidentFactory.Create();
+            resident.Start();
+            Console.WriteLine("Резидент {0}: установок {1}", resident.FieldDataServerId, resident.PlantIds.Length);
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+            stop.WaitOne();
+        }
+    }
+}
