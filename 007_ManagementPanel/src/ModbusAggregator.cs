@@ -1,4 +1,3 @@
-using ManagementPanel.DataSources;
 using ManagementPanel.Dialogs;
 using ManagementPanel.Dialogs.VisualModels;
 using ManagementPanel.WizardCommon;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FieldDataServer.ManagementContract;
+using FieldDataServiceContract;
 
 namespace ManagementPanel.Wizard
 {

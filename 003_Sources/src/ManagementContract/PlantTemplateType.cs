@@ -5,6 +5,9 @@ namespace FieldDataServer.ManagementContract
         Segnetics,
         Owen02,
         Owen04,
-        User
+        User,
+        SimplePlant,
+        SimplePump,
+        Saumds
     }
 }

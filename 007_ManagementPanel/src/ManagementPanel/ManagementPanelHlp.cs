@@ -17,13 +17,13 @@ namespace ManagementPanel
                 },
                 new PlantTemplateDescription
                 {
-                    PlantTemplateType = PlantTemplateType.Owen133M_M02,
+                    PlantTemplateType = PlantTemplateType.Owen02,
                     TemplateName = "ОВЕН ТРМ133М-02",
                     Description = "Карта переменных для контроллера ОВЕН ТРМ133М-02."
                 },
                 new PlantTemplateDescription
                 {
-                    PlantTemplateType = PlantTemplateType.Owen133M_M04,
+                    PlantTemplateType = PlantTemplateType.Owen04,
                     TemplateName = "ОВЕН ТРМ133М-04",
                     Description = "Карта переменных для контроллеров ОВЕН ТРМ133М-04."
                 }

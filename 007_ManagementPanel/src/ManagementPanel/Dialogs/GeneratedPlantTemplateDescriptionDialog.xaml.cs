@@ -46,7 +46,7 @@ namespace ManagementPanel.Dialogs
 
             SelectedPlantDescription.PlantName = "Установка N";
             SelectedPlantDescription.SelectedPlantTemplateDescription = 
-                PlantTemplateDescriptions.First(pt => pt.PlantTemplateType == PlantTemplateType.SimplePlant);
+                PlantTemplateDescriptions.FirstOrDefault(pt => pt.PlantTemplateType == PlantTemplateType.SimplePlant) ?? PlantTemplateDescriptions.FirstOrDefault();
         }
 
         private void AcceptButtonClick(object sender, RoutedEventArgs e)
