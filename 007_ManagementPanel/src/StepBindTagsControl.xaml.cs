@@ -15,6 +15,7 @@ namespace ManagementPanel.Wizard.UI
         public void Init(StepBindTagsBase step)
         {
             Step = step;
+            DataContext = step;
         }
 
         private void BindAndReadTags(object sender, RoutedEventArgs e)

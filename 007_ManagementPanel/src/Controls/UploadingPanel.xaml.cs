@@ -16,6 +16,11 @@ namespace ManagementPanel.Controls
 
         public ConfigurationObserver ConfigurationObserver { get; set; }
 
+        private void UploadClick(object sender, RoutedEventArgs e)
+        {
+            ConfigurationObserver.Upload();
+        }
+
         #region Properties
 
         public string Login

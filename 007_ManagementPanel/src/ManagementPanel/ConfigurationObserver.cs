@@ -78,6 +78,7 @@ namespace ManagementPanel
         public void Upload()
         {
             var uploadData = _dataProvider.ShowLoginDialog();
+            if (uploadData == null) return;
             try
             {
                 _serverManagement.UploadConfig(uploadData);

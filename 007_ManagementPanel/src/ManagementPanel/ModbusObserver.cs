@@ -256,7 +256,7 @@ namespace ManagementPanel
 
             public override bool CanExecute(object parameter)
             {
-                return ModbusObserver.SelectedItem.Item == null;
+                return ModbusObserver.SelectedItem != null && ModbusObserver.SelectedItem.Item == null;
             }
         }
 
@@ -276,7 +276,7 @@ namespace ManagementPanel
 
             public override bool CanExecute(object parameter)
             {
-                return ModbusObserver.SelectedItem.Item == null;
+                return ModbusObserver.SelectedItem != null && ModbusObserver.SelectedItem.Item == null;
             }
         }
 

@@ -21,6 +21,7 @@ namespace ManagementPanel.WizardOpc
         {
             WizardOpcObserver = observer;
             WizardOpcObserver.Start();
+            DataContext = WizardOpcObserver;
 
             _searchOpcServersPanel.Init(WizardOpcObserver.Steps[0] as StepSearchOpcServers);
             _searchTagGroupsPanel.Init(WizardOpcObserver.Steps[1] as StepSearchTagGroups);

@@ -25,6 +25,7 @@ namespace ManagementPanel.WizardOpc.Panels
         public void Init(StepCreateOpcSubscriptions step)
         {
             Step = step;
+            DataContext = step;
         }
 
         #endregion        

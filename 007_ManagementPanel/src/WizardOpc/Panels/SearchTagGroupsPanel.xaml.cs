@@ -25,6 +25,7 @@ namespace ManagementPanel.WizardOpc.Panels
         public void Init(StepSearchTagGroups step)
         {
             Step = step;
+            DataContext = step;
         }
 
         #endregion

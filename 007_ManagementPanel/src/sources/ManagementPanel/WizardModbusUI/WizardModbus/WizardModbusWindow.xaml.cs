@@ -21,6 +21,7 @@ namespace ManagementPanel.WizardModbus
         {
             WizardModbusObserver = observer;
             WizardModbusObserver.Start();
+            DataContext = WizardModbusObserver;
 
             _searchComPortsPanel.Init(WizardModbusObserver.Steps[0] as StepSearchComPorts);
             _searchDevicesPanel.Init(WizardModbusObserver.Steps[1] as ManagementPanel.WizardModbus.Steps.StepSearchDevices);

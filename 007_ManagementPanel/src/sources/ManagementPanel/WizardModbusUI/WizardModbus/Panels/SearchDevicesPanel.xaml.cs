@@ -28,6 +28,7 @@ namespace ManagementPanel.WizardModbus
         public void Init(StepSearchDevices stepSearchDevices)
         {
             StepObserver = stepSearchDevices;
+            DataContext = stepSearchDevices;
         }
 
         private void SearchButtonClick(object sender, RoutedEventArgs e)

@@ -41,6 +41,7 @@ namespace ManagementPanel.WizardModbus
             StepIndex = 0;
             IsNextEnabled = false;
             SubscribeSteps();
+            PrepareStep(StepIndex);
         }
 
         public override void Dispose()
