@@ -103,6 +103,11 @@ namespace Tests
 
             var fault = Assert.Throws<FaultException<OperationFault>>(() => _fx.Fds.Read(Guid.NewGuid()));
             Assert.Equal("ReadForPlant", fault.Detail.OperationName);
+            Assert.Throws<FaultException<OperationFault>>(() => management.CreatePlant(new AddPlantDescriptionForm { PlantName = "ПВ-1" }));
+            Assert.Throws<FaultException<OperationFault>>(() => management.Start(modbusPlant));
+            Assert.Equal(PlantDescription.StateEnum.ReadyToStart, management.Stop(modbusPlant).State);
+            Assert.Throws<FaultException<OperationFault>>(() => _fx.Fds.Read(modbusPlant.Id));
+            Assert.Equal(PlantDescription.StateEnum.Started, management.Start(modbusPlant).State);
 
             management.Save();
             using (var reloaded = FieldDataServerFactory.Create())
@@ -115,6 +120,11 @@ namespace Tests
 
             management.UploadConfig(new UploadData { LoginData = new LoginData { Login = "engineer", Password = "secret" }, SiteName = "Школа 5", FieldDataserverName = "FDS-1" });
             Assert.Subset(new HashSet<string>(_fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits.Select(u => u.Name)), new HashSet<string> { "ПВ-1", "ПВ-2" });
+
+            management.StopStartedPlants();
+            management.Clear();
+            Assert.Empty(management.GetPlantDescriptions());
+            Assert.Empty(management.GetModbus().Nodes);
         }
     }
 }
