@@ -20,9 +20,8 @@ namespace ModbusDevice
             var server = new ServerTcp { IpAddress = "127.0.0.1", PortNumber = int.Parse(args[0]), Processor = new RequestProcessor(devices) };
             server.Start();
             Console.WriteLine("Устройство Modbus TCP: 127.0.0.1:{0}, адреса {1}", args[0], string.Join(", ", args.Skip(1)));
-            var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
+            Console.WriteLine("Enter - остановка");
+            if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             server.Stop();
             return 0;
         }

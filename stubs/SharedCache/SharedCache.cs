@@ -91,9 +91,8 @@ namespace SharedCache
             var port = args.Length > 0 ? int.Parse(args[0]) : 15050;
             var host = Host(cache, port);
             Console.WriteLine("Общий кэш: http://127.0.0.1:{0}/Cache, команд {1}, комплексных {2}", port, cache.Commands.Count, cache.ComplexCommands.Count);
-            var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
+            Console.WriteLine("Enter - остановка");
+            if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             host.Close();
         }
     }

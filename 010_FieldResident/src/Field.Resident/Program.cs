@@ -13,9 +13,8 @@ namespace FieldResident
             var resident = ResidentFactory.Create();
             resident.Start();
             Console.WriteLine("Резидент {0}: установок {1}", resident.FieldDataServerId, resident.PlantIds.Length);
-            var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
+            Console.WriteLine("Enter - остановка");
+            if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
         }
     }
 }

@@ -17,9 +17,8 @@ namespace FieldDataServer
                 host.Open();
                 foreach (var endpoint in host.Description.Endpoints)
                     Console.WriteLine("{0}: {1}", endpoint.Contract.Name, endpoint.Address);
-                var stop = new ManualResetEvent(false);
-                Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-                stop.WaitOne();
+                Console.WriteLine("Enter - остановка");
+                if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
                 host.Close();
             }
         }

@@ -114,9 +114,8 @@ namespace UserSide
             using (UserSideHost.Start(port))
             {
                 Console.WriteLine("Вышестоящая система: http://127.0.0.1:{0}/Authentication и /Cetus", port);
-                var stop = new System.Threading.ManualResetEvent(false);
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                stop.WaitOne();
+                Console.WriteLine("Enter - остановка");
+                if (Console.ReadLine() == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }
