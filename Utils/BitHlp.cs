@@ -61,7 +61,13 @@ namespace Utils
         {
             return Enumerable.Range(0, littleEndian.Length / 2).Select(i => BitConverter.ToUInt16(littleEndian, i * 2)).ToArray();
         }
+    }
 
+    public static class EnumerableHlp
+    {
+        /// <summary>
+        /// Поэлементное равенство последовательностей, null равен только null
+        /// </summary>
         public static bool EnumEquals<T>(this IEnumerable<T> first, IEnumerable<T> second)
         {
             if (first == null || second == null)

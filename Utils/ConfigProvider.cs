@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
-using System.ServiceModel;
 
 namespace Utils
 {
@@ -30,37 +28,6 @@ namespace Utils
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             using (var stream = File.Create(FilePath))
                 new DataContractSerializer(typeof(T)).WriteObject(stream, config);
-        }
-    }
-
-    /// <summary>
-    /// Словарь, который может храниться в файле конфигурации.
-    /// </summary>
-    [CollectionDataContract]
-    public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
-    {
-        public SerializableDictionary() { }
-
-        public SerializableDictionary(IDictionary<TKey, TValue> source) : base(source) { }
-    }
-
-    public static class ChannelCleaner
-    {
-        /// <summary>
-        /// Закрывает канал клиента WCF, при ошибке - прерывает.
-        /// </summary>
-        public static void CloseChannel(object channel)
-        {
-            var communicationObject = channel as ICommunicationObject;
-            if (communicationObject == null) return;
-            try
-            {
-                communicationObject.Close();
-            }
-            catch (Exception)
-            {
-                communicationObject.Abort();
-            }
         }
     }
 }
