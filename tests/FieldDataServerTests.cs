@@ -91,7 +91,7 @@ namespace Tests
             Assert.Equal("21.5", _fx.Fds.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_t_(наружная)").Value);
             Assert.Equal((short)58, _fx.Management.Read(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_Код (Состояние)").ValueBase);
             _fx.Fds.WriteStr(modbusPlant.Id, new SvTagStringValue { DescriptionId = _fx.SvTagId(modbusPlant, "Request3.SCi_Уставка_t"), Value = "24.5", ValueType = "Single" });
-            Assert.Equal(24.5f, BitConverter.ToSingle(BitConverter.GetBytes(_fx.Modbus.Device.HoldingRegisters[41984] | (uint)_fx.Modbus.Device.HoldingRegisters[41985] << 16), 0));
+            Assert.Equal(24.5f, _fx.Modbus.HoldingSingle(41984));
 
             var subscription = management.CreateOpcSubscription("Lectus.OPC.1", "Приток");
             subscription.TagDescriptions = management.BrowseHierarchy("Lectus.OPC.1").SelectMany(branch => branch.SubTags)

@@ -37,6 +37,11 @@ namespace Tests
                 Device.InputRegisters[address + i] = BitConverter.ToUInt16(littleEndian, i * 2);
         }
 
+        public float HoldingSingle(ushort address)
+        {
+            return BitConverter.ToSingle(BitConverter.GetBytes(Device.HoldingRegisters[address] | (uint)Device.HoldingRegisters[address + 1] << 16), 0);
+        }
+
         public TcpNodeDescription Node()
         {
             return new TcpNodeDescription { Address = BitConverter.ToUInt32(new byte[] { 127, 0, 0, 1 }, 0), Port = Port, Timeout = 1000, DeviceDescriptions = new DeviceDescription[0] };
@@ -80,7 +85,7 @@ namespace Tests
 
             var setPoint = device.TagDescriptions.Single(t => t.Name == "SCi_Уставка_t");
             worker.Write(new ModbusTagValue<float> { DescriptionId = setPoint.Id, Value = 23.25f }, device);
-            Assert.Equal(23.25f, BitConverter.ToSingle(BitConverter.GetBytes(_fx.Device.HoldingRegisters[41984] | (uint)_fx.Device.HoldingRegisters[41985] << 16), 0));
+            Assert.Equal(23.25f, _fx.HoldingSingle(41984));
 
             Assert.True(worker.Start(device));
             _fx.SetInput(40972, BitConverter.GetBytes((short)61));
