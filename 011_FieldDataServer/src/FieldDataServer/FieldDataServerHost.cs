@@ -17,14 +17,15 @@ namespace FieldDataServer
 
         protected override ServiceDescription CreateDescription(out IDictionary<string, ContractDescription> implementedContracts)
         {
-            implementedContracts = SingletonInstance.GetType().GetInterfaces()
+            var serviceType = SingletonInstance.GetType();
+            implementedContracts = serviceType.GetInterfaces()
                 .Where(contract => contract.IsDefined(typeof(ServiceContractAttribute), false))
                 .Select(contract => ContractDescription.GetContract(contract))
                 .ToDictionary(contract => contract.ConfigurationName);
-            var description = ServiceDescription.GetService(SingletonInstance.GetType());
+            var description = ServiceDescription.GetService(serviceType);
             var behavior = description.Behaviors.Find<ServiceBehaviorAttribute>();
             if (behavior == null)
-                description.Behaviors.Add(behavior = (ServiceBehaviorAttribute)System.Attribute.GetCustomAttribute(SingletonInstance.GetType(), typeof(ServiceBehaviorAttribute)));
+                description.Behaviors.Add(behavior = (ServiceBehaviorAttribute)System.Attribute.GetCustomAttribute(serviceType, typeof(ServiceBehaviorAttribute)));
             behavior.SetWellKnownSingleton(SingletonInstance);
             return description;
         }
