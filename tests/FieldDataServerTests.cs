@@ -37,9 +37,9 @@ namespace Tests
             Fds = new ChannelFactory<IFieldDataServer>("fds").CreateChannel();
         }
 
-        public PlantDescription StartedPlant(string name, TagSource source, Func<SvTagDescription, ITagDescription, bool> matches)
+        public PlantDescription StartedPlant(string name, PlantTemplateType template, TagSource source, Func<SvTagDescription, ITagDescription, bool> matches)
         {
-            Management.CreatePlant(new AddPlantDescriptionForm { PlantName = name, SelectedPlantTemplateDescription = new PlantTemplateDescription { PlantTemplateType = PlantTemplateType.Segnetics } });
+            Management.CreatePlant(new AddPlantDescriptionForm { PlantName = name, SelectedPlantTemplateDescription = new PlantTemplateDescription { PlantTemplateType = template } });
             var plant = Management.Bind(Management.GetPlantDescription(name), source);
             Assert.Equal(PlantDescription.StateEnum.ParameterBindingNeeded, plant.State);
             var bindings = plant.SvTags.SelectMany(sv => source.Tags.Where(tag => matches(sv, tag)).Select(tag => new ParameterBinding { OutTagId = sv.Id, InTagId = tag.Id })).ToArray();
@@ -84,9 +84,9 @@ namespace Tests
         {
             var management = _fx.Management;
             var nodeId = management.AddNode(_fx.Modbus.Node());
-            management.AddDevice(nodeId, new DeviceDescription { Name = "Pixel", Address = 1, SupportGroupRequest = true }, ModbusFixture.SegneticsList);
+            management.AddDevice(nodeId, new DeviceDescription { Name = "Pixel", Address = 1, SupportGroupRequest = true }, true);
             var device = management.GetModbus().Nodes.Single().DeviceDescriptions.Single();
-            var modbusPlant = _fx.StartedPlant("ПВ-1", device, (sv, tag) => sv.Name.EndsWith("." + tag.Name));
+            var modbusPlant = _fx.StartedPlant("ПВ-1", PlantTemplateType.SimplePump, device, (sv, tag) => sv.Name.EndsWith("." + tag.Name));
 
             Assert.Equal("21.5", _fx.Fds.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_t_(наружная)").Value);
             Assert.Equal((short)58, _fx.Management.Read(modbusPlant.Id).Single(v => v.Name == "Request2.SCo_Код (Состояние)").ValueBase);
@@ -97,7 +97,7 @@ namespace Tests
             subscription.TagDescriptions = management.BrowseHierarchy("Lectus.OPC.1").SelectMany(branch => branch.SubTags)
                 .Select(t => new OpcTagDescription { Id = Guid.NewGuid(), Name = t.Name, Path = t.Path, ValueType = t.ValueType }).ToArray();
             subscription = management.UpdateSubscription(subscription);
-            var opcPlant = _fx.StartedPlant("ПВ-2", subscription, (sv, tag) => sv.Name == tag.Name);
+            var opcPlant = _fx.StartedPlant("ПВ-2", PlantTemplateType.Saumds, subscription, (sv, tag) => sv.Name == tag.Name);
             _fx.Fds.WriteStr(opcPlant.Id, new SvTagStringValue { DescriptionId = _fx.SvTagId(opcPlant, "Request3.SCi_Уставка_h"), Value = "55.5", ValueType = "Single" });
             Assert.Equal("55.5", _fx.Fds.ReadStr(opcPlant.Id).Single(v => v.Name == "Request3.SCi_Уставка_h").Value);
 
@@ -118,13 +118,16 @@ namespace Tests
                 Assert.Equal("24.5", reloaded.ReadStr(modbusPlant.Id).Single(v => v.Name == "Request3.SCi_Уставка_t").Value);
             }
 
-            management.UploadConfig(new UploadData { LoginData = new LoginData { Login = "engineer", Password = "secret" }, SiteName = "Школа 5", FieldDataserverName = "FDS-1" });
+            var upload = new UploadData { LoginData = new LoginData { Login = "engineer", Password = "secret" }, SiteName = "Школа 5", FieldDataserverName = "FDS-1" };
+            management.UploadConfig(upload);
             Assert.Subset(new HashSet<string>(_fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits.Select(u => u.Name)), new HashSet<string> { "ПВ-1", "ПВ-2" });
 
             management.StopStartedPlants();
             management.Clear();
             Assert.Empty(management.GetPlantDescriptions());
             Assert.Empty(management.GetModbus().Nodes);
+            management.UploadConfig(upload);
+            Assert.Empty(_fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits);
         }
     }
 }

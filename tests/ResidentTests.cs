@@ -27,7 +27,7 @@ namespace Tests
             subscription.TagDescriptions = _fx.Management.BrowseHierarchy("Lectus.OPC.1").SelectMany(branch => branch.SubTags)
                 .Select(t => new OpcTagDescription { Id = Guid.NewGuid(), Name = t.Name, Path = t.Path, ValueType = t.ValueType }).ToArray();
             subscription = _fx.Management.UpdateSubscription(subscription);
-            var plant = _fx.StartedPlant("ПВ-3", subscription, (sv, tag) => sv.Name == tag.Name);
+            var plant = _fx.StartedPlant("ПВ-3", PlantTemplateType.Segnetics, subscription, (sv, tag) => sv.Name == tag.Name);
 
             var cache = new SharedCache.SharedCache();
             using (SharedCache.SharedCache.Host(cache, 15150))

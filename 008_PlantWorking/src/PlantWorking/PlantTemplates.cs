@@ -41,6 +41,8 @@ namespace PlantWorking
 					{PlantTemplateType.Owen02, GetDefaultOwen02TagDescriptions},
 					{PlantTemplateType.Owen04, GetDefaultOwen04TagDescriptions},
 					{PlantTemplateType.User, GetEmptyTagDescriptions},
+					{PlantTemplateType.SimplePump, GetDefaultSegneticsTagDescriptions},
+					{PlantTemplateType.Saumds, GetDefaultSegneticsTagDescriptions},
 				};
 
 		public static SvTagDescription[] GetDefaultSegneticsTagDescriptions()

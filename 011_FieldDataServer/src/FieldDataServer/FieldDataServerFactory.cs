@@ -20,7 +20,9 @@ namespace FieldDataServer
             var modbusWorker = new ModbusWorker(config.MNodes);
             IOpcConnectionFactory opcConnectionFactory = OpcConnectionFactory.GetDefaultOpcConnectionFactory();
             var opcWorker = new OpcWorker(config.SubscriptionProjects, opcConnectionFactory);
-            var fieldDataServer = new FieldDataServer(plantWorker, modbusWorker, opcWorker, CreateUpLoader(plantWorker), true);
+            var uploader = CreateUpLoader(plantWorker);
+            var fieldDataServer = new FieldDataServer(plantWorker, modbusWorker, opcWorker, uploader, true);
+            uploader.PlantManagement = fieldDataServer;
             AssignSaveProcessor(fieldDataServer);
             return fieldDataServer;
         }
