@@ -33,8 +33,8 @@ namespace ManagementPanel.WizardCommon
                 StartPort = 502, StopPort = 502, StartDeviceAddress = 1, StopDeviceAddress = 10, Timeout = 1000
             };
             OpcSettings = new OpcSettings { Name = "Lectus.OPC.1" };
-            InitializeComponent();
             Logger = new Logger(Dispatcher);
+            InitializeComponent();
         }
 
         public ControllerConnection[] ControllerConnections { get; private set; }
@@ -155,7 +155,7 @@ namespace ManagementPanel.WizardCommon
                     Logger.Write("  не отвечает");
                     return;
                 }
-                _serverManagement.AddDevice(node.Id, new DeviceDescription { Address = address, SupportGroupRequest = true }, tagList.Id);
+                _serverManagement.AddDevice(node.Id, new DeviceDescription { Address = address, SupportGroupRequest = _template.PlantTemplateType == PlantTemplateType.Segnetics }, tagList.Id);
                 AddPlantStep(_template.TemplateName + " " + node.Name + " #" + address, () => _serverManagement.GetModbus().Nodes
                     .First(added => added.Id == node.Id).DeviceDescriptions.First(device => device.Address == address));
             });
