@@ -20,22 +20,21 @@ namespace FieldDataServer
             var modbusWorker = new ModbusWorker(config.MNodes);
             IOpcConnectionFactory opcConnectionFactory = OpcConnectionFactory.GetDefaultOpcConnectionFactory();
             var opcWorker = new OpcWorker(config.SubscriptionProjects, opcConnectionFactory);
-            var uploader = CreateUpLoader(plantWorker);
+            var uploader = CreateUpLoader();
             var fieldDataServer = new FieldDataServer(plantWorker, modbusWorker, opcWorker, uploader, true);
             uploader.PlantManagement = fieldDataServer;
             AssignSaveProcessor(fieldDataServer);
             return fieldDataServer;
         }
 
-        private static UpLoader CreateUpLoader(PlantWorker plantWorker)
+        private static UpLoader CreateUpLoader()
         {
             var cetusChannelFactory = new ChannelFactory<ICetus>("Cetus");
             var authenticationChannelFactory = new ChannelFactory<IUserSideAuthentication>("Authentication");
             var uploader = new UpLoader
             {
                 Cetus = cetusChannelFactory.CreateChannel(),
-                Authentication = authenticationChannelFactory.CreateChannel(),
-                PlantManagement = plantWorker
+                Authentication = authenticationChannelFactory.CreateChannel()
             };
             return uploader;
         }
@@ -67,7 +66,7 @@ namespace FieldDataServer
 
             IOpcConnectionFactory opcConnectionFactory = OpcConnectionFactory.GetDefaultOpcConnectionFactory();
             var opcWorker = new OpcWorker(config.SubscriptionProjects, opcConnectionFactory);
-            var uploader = CreateUpLoader(plantWorker);
+            var uploader = CreateUpLoader();
             var fieldDataServer = new FieldDataServer(plantWorker, modbusWorker, opcWorker, uploader, true);
             uploader.PlantManagement = fieldDataServer;
             AssignSaveProcessor(fieldDataServer);
