@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
+using FieldDataServer.Common;
 using FieldDataServer.ManagementContract;
 using FieldDataServiceContract;
 using Modbus.Servers;
@@ -69,6 +71,11 @@ namespace Tests
             var nodeId = worker.AddNode(_fx.Node());
             Assert.Equal(nodeId, worker.IfNodeExistGetId(_fx.Node()));
             Assert.Throws<FaultException<OperationFault>>(() => worker.AddNode(_fx.Node()));
+            var idNode = _fx.Node();
+            idNode.Id = Guid.NewGuid();
+            var idFault = Assert.Throws<FaultException<IdValueError>>(() => worker.AddNode(idNode));
+            var sent = Message.CreateMessage(MessageVersion.Soap11, idFault.CreateMessageFault(), "AddNode");
+            Assert.Equal(idNode.Id, MessageFault.CreateFault(sent, int.MaxValue).GetDetail<IdValueError>().Id);
 
             Assert.True(worker.CheckDeviceExistence(_fx.Node(), 1, ModbusFixture.SegneticsList));
             Assert.False(worker.CheckDeviceExistence(_fx.Node(), 7, ModbusFixture.SegneticsList));
@@ -98,6 +105,21 @@ namespace Tests
             worker.Stop(device);
             Assert.False(worker.TryReadFromCash(device, out cached));
             worker.Dispose();
+        }
+
+        [Fact]
+        public void OwenTagMapsGiveEachRegisterOneTagAndStringValuesCompare()
+        {
+            var worker = new ModbusWorker(new NodeBase[0]);
+            foreach (var tagList in worker.GetStandartTagLists().Skip(1))
+            {
+                var holding = worker.GetStandartTagMap(tagList).Where(t => t.ModbusRegion == ModbusRegionEnum.HoldingRegisters && t.ValueType == "UInt16").ToArray();
+                Assert.Equal(Enumerable.Range(291, 6), holding.Where(t => t.Name.StartsWith("Период ШИМ")).Select(t => (int)t.StartAddress));
+                Assert.Equal(holding.Length, holding.Select(t => t.StartAddress).Distinct().Count());
+            }
+
+            Assert.True(ModbusTagValueBase.GetTagValue("String[8]").Equals(ModbusTagValueBase.GetTagValue("String[8]")));
+            Assert.False(ModbusTagValueBase.GetTagValue("String[8]").Equals(new ModbusTagValue<string> { Value = "ТРМ133" }));
         }
     }
 }

@@ -34,6 +34,7 @@ namespace FieldDataServer.Common
     public class IdValueError
     {
         // Значение идентификатора
+        [DataMember]
         public Guid Id
         {
             get;
@@ -41,6 +42,7 @@ namespace FieldDataServer.Common
         }
 
         // Сообщение
+        [DataMember]
         public string Message
         {
             get;

@@ -20,7 +20,7 @@ namespace FieldDataServer.ManagementContract
         protected override bool Equals(ModbusTagValueBase other)
         {
             var casted = (ModbusTagValue<T>) other;
-            if (!Value.Equals(casted.Value))
+            if (!object.Equals(Value, casted.Value))
                 return false;
             return base.Equals(other);
         }

@@ -173,7 +173,7 @@ namespace ModbusWorking
             });
             tagDescriptions.AddRange(GetTagsGroup(new[]{"Логика Дискр Вх", "Пост Ф ДребКонт" }, // 2 tags
                 typeof(ushort).Name, 289, 1, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", version1Indexes, typeof(ushort), 289, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", version1Indexes, typeof(ushort), 291, 1, ModbusRegionEnum.HoldingRegisters));
             tagDescriptions.AddRange(GetTagsGroup("Мин имп ШИМ ВУ{0}", version1Indexes, typeof(ushort), 297, 1, ModbusRegionEnum.HoldingRegisters));
              tagDescriptions.Add(new ModbusTagDescription
             {
