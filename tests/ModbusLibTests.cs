@@ -54,6 +54,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TcpMasterSkipsAStaleReplyAndComparesRegisterValues()
+        {
+            var line = LoopSerialPort.Pair();
+            var stale = new AduIp { SessionId = 4, UnitId = 5, Pdu = new byte[] { 3, 2, 0, 1 } }.GetBytes();
+            var fresh = new AduIp { SessionId = 5, UnitId = 5, Pdu = new byte[] { 3, 2, 0, 2 } }.GetBytes();
+            line[1].Write(stale, 0, stale.Length);
+            line[1].Write(fresh, 0, fresh.Length);
+            var reply = new ClientTcp().Serve(new AduIp { SessionId = 5, UnitId = 5, Pdu = new byte[] { 3, 0, 10, 0, 1 } }, line[0]);
+            Assert.Equal(5, reply.SessionId);
+            Assert.Equal(new byte[] { 3, 2, 0, 2 }, reply.Pdu);
+
+            var rw = new ReadWriteMultipleRegistersResponse { UnitId = 5, Values = new ushort[] { 7, 8 } };
+            Assert.Equal(rw, new ReadWriteMultipleRegistersResponse { UnitId = 5, Values = new ushort[] { 7, 8 } });
+            Assert.NotEqual(rw, new ReadWriteMultipleRegistersResponse { UnitId = 5, Values = new ushort[] { 7, 9 } });
+        }
+
+        [Fact]
         public void RtuMasterReadsAndWritesSlaveAndRejectsBadCrc()
         {
             var line = LoopSerialPort.Pair();

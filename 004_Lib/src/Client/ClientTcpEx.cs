@@ -44,6 +44,12 @@ namespace Modbus
             try
             {
                 AduIp.MbapHeader mbap = GetAndCheckMbapHeader(stream);
+                //Запоздавший ответ на прежний запрос пропускаем
+                while (mbap.SessionId != request.SessionId)
+                {
+                    GetPdu(mbap, stream);
+                    mbap = GetAndCheckMbapHeader(stream);
+                }
                 var responseAdu = new AduIp
                 {
                     SessionId = mbap.SessionId,

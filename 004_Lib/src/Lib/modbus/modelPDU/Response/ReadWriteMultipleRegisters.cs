@@ -37,12 +37,12 @@ namespace Modbus
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return base.Equals(obj) && Equals((ReadWriteMultipleRegistersResponse) obj);
         }
 
         protected bool Equals(ReadWriteMultipleRegistersResponse other)
         {
-            return base.Equals(other) && object.Equals(Values, other.Values);
+            return base.Equals(other) && Utils.EnumerableHlp.EnumEquals(Values, other.Values);
         }
 
         public override int GetHashCode()
