@@ -39,6 +39,11 @@ namespace Tests
                 resident.PlantIds = new[] { Guid.NewGuid() }.Concat(resident.PlantIds).ToArray();
                 cache.Commands.Enqueue(new CommandRequestStr
                 {
+                    CommandType = CommandRequest.CommandTypeEnum.Write, PlantId = Guid.NewGuid(),
+                    TagValue = new SvTagStringValue { DescriptionId = Guid.NewGuid(), Value = "1", ValueType = "Single" }
+                });
+                cache.Commands.Enqueue(new CommandRequestStr
+                {
                     CommandType = CommandRequest.CommandTypeEnum.Write, PlantId = plant.Id,
                     TagValue = new SvTagStringValue { DescriptionId = _fx.SvTagId(plant, "Request3.SCi_Уставка_CO2"), Value = "950", ValueType = "Single" }
                 });

@@ -97,7 +97,18 @@ namespace FieldResident
                 var commandRequests = Cache.GetCommandStrRequests(FieldDataServerId);
                 Trace.TraceInformation("Получено команд: " + commandRequests.Length);
                 foreach (var commandRequest in commandRequests)
-                    ExecuteCommand(Fds, commandRequest);
+                {
+                    try
+                    {
+                        ExecuteCommand(Fds, commandRequest);
+                    }
+                    catch (Exception e)
+                    {
+                        Trace.TraceError(DateTime.Now.ToString());
+                        Trace.TraceError(e.Message);
+                        Trace.TraceError(e.StackTrace);
+                    }
+                }
 
                 Trace.TraceInformation("Запрос комплексных команд");
                 var complexCommandRequests = Cache.GetComplexCommands(FieldDataServerId);
