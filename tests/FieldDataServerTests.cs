@@ -129,5 +129,34 @@ namespace Tests
             management.UploadConfig(upload);
             Assert.Empty(_fx.UpperLevel.Uploads.Last().FieldDataServer.FieldUnits);
         }
+
+        [Fact]
+        public void ClearStopsPollingTheRunningPlantsDevices()
+        {
+            var device = new CountingDevice(3);
+            var node = _fx.Modbus.Node();
+            node.Port = TestHlp.FreePort();
+            var server = new ServerTcp { IpAddress = "127.0.0.1", PortNumber = node.Port, Processor = new RequestProcessor(new IDevice[] { device }) };
+            server.Start();
+            try
+            {
+                var nodeId = _fx.Management.AddNode(node);
+                _fx.Management.AddDevice(nodeId, new DeviceDescription { Name = "Pixel-3", Address = 3, SupportGroupRequest = true }, true);
+                var deviceDescription = _fx.Management.GetModbus().Nodes.Single(n => n.Id == nodeId).DeviceDescriptions.Single();
+                _fx.StartedPlant("ПВ-4", PlantTemplateType.SimplePump, deviceDescription, (sv, tag) => sv.Name.EndsWith("." + tag.Name));
+                Thread.Sleep(1500);
+                Assert.NotEqual(0, device.Reads);
+
+                _fx.Management.Clear();
+                Thread.Sleep(1500);
+                var reads = device.Reads;
+                Thread.Sleep(2500);
+                Assert.Equal(reads, device.Reads);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }

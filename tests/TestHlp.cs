@@ -4,7 +4,9 @@ using System.IO.Ports;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Modbus;
+using Modbus.Servers;
 using Xunit;
 
 // Mono's configuration and WCF set-up are not safe to run from parallel tests
@@ -22,6 +24,26 @@ namespace Tests
             listener.Stop();
             return port;
         }
+    }
+
+    /// <summary>
+    /// A device stand-in that counts the reads it answers.
+    /// </summary>
+    public class CountingDevice : IDevice
+    {
+        private readonly ModbusDevice.MemoryDevice _memory;
+        public int Reads;
+
+        public CountingDevice(byte unitId) { _memory = new ModbusDevice.MemoryDevice(unitId); }
+        public byte UnitId { get { return _memory.UnitId; } }
+        public bool[] ReadCoils(ushort startAddress, ushort quantity) { Interlocked.Increment(ref Reads); return _memory.ReadCoils(startAddress, quantity); }
+        public bool[] ReadDiscreteInputs(ushort startAddress, ushort quantity) { Interlocked.Increment(ref Reads); return _memory.ReadDiscreteInputs(startAddress, quantity); }
+        public ushort[] ReadHoldingRegisters(ushort startAddress, ushort quantity) { Interlocked.Increment(ref Reads); return _memory.ReadHoldingRegisters(startAddress, quantity); }
+        public ushort[] ReadInputRegisters(ushort startAddress, ushort quantity) { Interlocked.Increment(ref Reads); return _memory.ReadInputRegisters(startAddress, quantity); }
+        public void WriteMultipleCoils(ushort startAddress, bool[] values) { _memory.WriteMultipleCoils(startAddress, values); }
+        public void WriteMultipleRegisters(ushort startAddress, ushort[] values) { _memory.WriteMultipleRegisters(startAddress, values); }
+        public bool WriteSingleCoil(ushort address, bool value) { return _memory.WriteSingleCoil(address, value); }
+        public ushort WriteSingleRegister(ushort address, ushort value) { return _memory.WriteSingleRegister(address, value); }
     }
 
     /// <summary>

@@ -219,6 +219,7 @@ namespace FieldDataServer
         {
             var config = Config.GetDefaultConfig();
             var opcConnectionFactory = OpcConnectionFactory.GetDefaultOpcConnectionFactory();
+            Dispose();
             Initialize(
                 new PlantWorker(config.PlantDescriptions.Select(Plant.FromDescription).ToArray()),
                 new ModbusWorker(config.MNodes),
