@@ -55,6 +55,32 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedSubscriptionsWritesAndBadItemsLeaveTheRestWorking()
+        {
+            var worker = new OpcWorker(new SubscriptionProject[0], OpcConnectionFactory.GetDefaultOpcConnectionFactory());
+            var tree = worker.BrowseHierarchy("Lectus.OPC.1");
+            var setPoints = worker.CreateOpcSubscription("Lectus.OPC.1", "SetPoints");
+            setPoints.TagDescriptions = Leaves(tree[3]);
+            Assert.True(worker.Start(setPoints));
+
+            var lost = worker.CreateOpcSubscription("Lectus.OPC.1", "Lost");
+            lost.TagDescriptions = new[] { new OpcTagDescription { Id = Guid.NewGuid(), Name = "Request3.Нет_такого" } };
+            Assert.Throws<AddItemsErrorException>(() => worker.Start(lost));
+            var setPoint = setPoints.TagDescriptions.Single(t => t.Name == "Request3.SCi_Уставка_h");
+            worker.Write(new OpcTag<float> { Name = setPoint.Name, Value = 41.5f }, setPoints);
+            Dictionary<Guid, TagValueBase> cached;
+            Assert.True(worker.TryReadFromCash(setPoints, out cached));
+            Assert.Equal(41.5f, cached[setPoint.Id].ValueBase);
+            Assert.Throws<FaultException<OperationFault>>(() => worker.Write(new OpcTag<float> { Name = "Request3.Нет_такого", Value = 1f }, setPoints));
+
+            var simulation = worker.CreateOpcSubscription("Matrikon.OPC.Simulation.1", "Simulation");
+            simulation.TagDescriptions = worker.BrowseHierarchy("Matrikon.OPC.Simulation.1").Where(t => t.SubTags == null)
+                .Select(t => new OpcTagDescription { Id = Guid.NewGuid(), Name = t.Name, Path = t.Path, ValueType = t.ValueType }).ToArray();
+            Assert.Equal(new[] { "Bucket" }, worker.Read(simulation).Select(v => v.Name));
+            worker.Dispose();
+        }
+
+        [Fact]
         public void UnknownServerGivesTheWorkersError()
         {
             var worker = new OpcWorker(new SubscriptionProject[0], OpcConnectionFactory.GetDefaultOpcConnectionFactory());

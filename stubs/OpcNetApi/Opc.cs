@@ -37,6 +37,27 @@ namespace Opc
         public object ServerHandle { get; set; }
     }
 
+    /// <summary>
+    /// The result code of one item of a request.
+    /// </summary>
+    [Serializable]
+    public struct ResultID
+    {
+        public static readonly ResultID S_OK = new ResultID("S_OK");
+        public static readonly ResultID E_FAIL = new ResultID("E_FAIL");
+        private readonly string _name;
+        private ResultID(string name) { _name = name; }
+        public bool Failed() { return _name != S_OK._name; }
+        public override string ToString() { return _name; }
+    }
+
+    [Serializable]
+    public class IdentifiedResult : ItemIdentifier
+    {
+        public IdentifiedResult(ItemIdentifier item) : base(item) { }
+        public ResultID ResultID { get; set; }
+    }
+
     [Serializable]
     public abstract class Server : IDisposable
     {

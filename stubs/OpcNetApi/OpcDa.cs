@@ -159,10 +159,11 @@ namespace Opc.Da
 
         private ItemValueResult Result(Item item)
         {
+            var value = _server.Items[item.ItemName].Value;
             return new ItemValueResult
             {
                 ItemName = item.ItemName, ItemPath = item.ItemPath, ClientHandle = item.ClientHandle,
-                Value = _server.Items[item.ItemName].Value, Quality = Quality.Good, QualitySpecified = true, Timestamp = DateTime.Now
+                Value = value, Quality = value == null ? Quality.Bad : Quality.Good, QualitySpecified = true, Timestamp = DateTime.Now
             };
         }
 
@@ -212,10 +213,22 @@ namespace Opc.Da
             subscription.Dispose();
         }
 
-        public void Write(ItemValue[] values)
+        public IdentifiedResult[] Write(ItemValue[] values)
         {
             CheckConnected();
-            foreach (var value in values) _server.Write(value.ItemName, value.Value);
+            return values.Select(value =>
+            {
+                var result = new IdentifiedResult(value) { ResultID = ResultID.S_OK };
+                try
+                {
+                    _server.Write(value.ItemName, value.Value);
+                }
+                catch (Exception)
+                {
+                    result.ResultID = ResultID.E_FAIL;
+                }
+                return result;
+            }).ToArray();
         }
 
         public BrowseElement[] Browse(ItemIdentifier itemId, BrowseFilters filters, out BrowsePosition position)

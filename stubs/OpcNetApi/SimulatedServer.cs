@@ -50,7 +50,8 @@ namespace Opc.Da
                 else
                 {
                     item.Type = Type.GetType("System." + (string)element.Attribute("Type"), true);
-                    item.Value = Convert.ChangeType((string)element.Attribute("Value"), item.Type, CultureInfo.InvariantCulture);
+                    var value = (string)element.Attribute("Value");
+                    item.Value = value == null ? null : Convert.ChangeType(value, item.Type, CultureInfo.InvariantCulture);
                     Items[item.ItemName] = item;
                 }
                 return item;

@@ -269,11 +269,18 @@ namespace OpcWorking
                 throw ExcptnHlp.OperationFaultException("ReadFromServer",
                                                         ex.Message);
             }
-            ItemValueResult[] results = ReadValuesBySubscription(opcSubscription, "ReadFromServer", subscription);
-            //Отключяемся от сервера
-            OpcServer actualServer = _servers[subscription.ServerName];
-            actualServer.CancelSubscription(opcSubscription);
-            if (actualServer.Subscriptions.Count == 0) Disconnect(actualServer);
+            ItemValueResult[] results;
+            try
+            {
+                results = ReadValuesBySubscription(opcSubscription, "ReadFromServer", subscription);
+            }
+            finally
+            {
+                //Отключяемся от сервера
+                OpcServer actualServer = _servers[subscription.ServerName];
+                actualServer.CancelSubscription(opcSubscription);
+                if (actualServer.Subscriptions.Count == 0) Disconnect(actualServer);
+            }
             TagValue[] result = results.Select(OpcTagValueBase).ToArray();
             return result;
         }   
@@ -315,6 +322,7 @@ namespace OpcWorking
                 }
                 catch (Exception ex)
                 {
+                    server.CancelSubscription(opcSubscription);
                     throw new AddItemsErrorException(ex, subscriptionProject.Name, subscriptionProject.ServerName);
                 }
                 
@@ -324,7 +332,8 @@ namespace OpcWorking
             }
             catch (Exception)
             {
-                Disconnect(server);
+                //Соединение нужно другим подпискам сервера
+                if (server != null && server.Subscriptions.Count == 0) Disconnect(server);
                 throw;
             }
         }
@@ -393,8 +402,9 @@ namespace OpcWorking
                                     }
                                 }, out request);
                 int DEFAULT_TIMEOUT = 1500;
-                mWaitHandle.WaitOne(DEFAULT_TIMEOUT);
-                return readedValues;
+                if (!mWaitHandle.WaitOne(DEFAULT_TIMEOUT)) throw new TimeoutException();
+                //Теги без значения (плохое качество) не передаем
+                return readedValues.Where(value => value.Value != null).ToArray();
             }
             catch (Exception)
             {
@@ -421,7 +431,16 @@ namespace OpcWorking
         {
             CashSet cashSet = CreateCash(subscriptionProject.Id);
             var opcSubscription = GetSubscription(subscriptionProject);
-            ItemValueResult[] results = ReadValuesBySubscription(opcSubscription, operationName, subscriptionProject);
+            ItemValueResult[] results;
+            try
+            {
+                results = ReadValuesBySubscription(opcSubscription, operationName, subscriptionProject);
+            }
+            catch (FaultException)
+            {
+                CancelSubscription(subscriptionProject);
+                throw;
+            }
             cashSet.TagValues = results.Select(OpcTagValueBase).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
             opcSubscription.DataChanged += SubscriptionOnDataChanged;
 
@@ -439,11 +458,21 @@ namespace OpcWorking
             if (!(subscriptionHandle is Guid)) return;
 
             Guid subscriptionId = (Guid)subscriptionHandle;
-            CashSet cashSet = this.Cash[subscriptionId];
-            foreach (var itemValueResult in values)
+            CashSet cashSet;
+            lock (_cash)
             {
-                var tag = OpcTagValueBase(itemValueResult);
-                cashSet.TagValues[tag.DescriptionId] = tag;
+                //Подписка уже остановлена
+                if (!_cash.TryGetValue(subscriptionId, out cashSet)) return;
+                foreach (var itemValueResult in values)
+                {
+                    if (itemValueResult.Value == null)
+                    {
+                        cashSet.TagValues.Remove(itemValueResult.ClientHandle is Guid ? (Guid)itemValueResult.ClientHandle : new Guid());
+                        continue;
+                    }
+                    var tag = OpcTagValueBase(itemValueResult);
+                    cashSet.TagValues[tag.DescriptionId] = tag;
+                }
             }
         }
 
@@ -545,7 +574,10 @@ namespace OpcWorking
                                     ServerHandle = tagValue.Name
                                 };
             var itemValues = new[]{itemValue};
-            server.Write(itemValues);
+            var results = server.Write(itemValues);
+            if (results[0].ResultID.Failed())
+                throw ExcptnHlp.OperationFaultException("Write",
+                                                        String.Format("Сервер {0} отклонил запись тега {1}: {2}", server.Name, tagValue.Name, results[0].ResultID));
         }
 
         public bool TryReadFromCash(ManagementContract.TagSource subscriptionProject, out Dictionary<Guid, ManagementContract.TagValueBase> readedValues)
@@ -553,8 +585,11 @@ namespace OpcWorking
             readedValues = null;
             //Ищем подписку в кеше
             CashSet subscriptionValues;
-            if (!Cash.TryGetValue(subscriptionProject.Id, out subscriptionValues)) return false;
-            readedValues = subscriptionValues.TagValues;
+            lock (_cash)
+            {
+                if (!Cash.TryGetValue(subscriptionProject.Id, out subscriptionValues)) return false;
+                readedValues = new Dictionary<Guid, ManagementContract.TagValueBase>(subscriptionValues.TagValues);
+            }
             return true;
         }
 
@@ -564,15 +599,18 @@ namespace OpcWorking
             {
                 SubscriptionId = subscriptionId
             };
-            Cash[subscriptionId] = cashSet;
+            lock (_cash) Cash[subscriptionId] = cashSet;
             return cashSet;
         }
 
         private void DeleteSubscriptionFromCash(Guid subscriptionId)
         {
             CashSet cashSet;
-            if (!Cash.TryGetValue(subscriptionId, out cashSet)) return;
-            Cash.Remove(subscriptionId);
+            lock (_cash)
+            {
+                if (!Cash.TryGetValue(subscriptionId, out cashSet)) return;
+                Cash.Remove(subscriptionId);
+            }
         }
 
         public ManagementContract.TagSourceExpandedInfo[] GetTagSources()
