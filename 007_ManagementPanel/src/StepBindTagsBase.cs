@@ -143,7 +143,7 @@ namespace ManagementPanel.Wizard
                         .Select(d => new BindedTag {SvTagDescription = d.svTagDescription, SourceTagDescription = d.subscriptionTag}).ToList();
                     bindedTagsList.AddRange(other);
 
-                    PlantToTags.Add(plantDescription.Name, bindedTagsList);
+                    PlantToTags[plantDescription.Name] = bindedTagsList;
                 }
             }
             catch (System.ServiceModel.FaultException<OperationFault> exception)

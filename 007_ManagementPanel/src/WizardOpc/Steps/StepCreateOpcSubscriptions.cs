@@ -174,7 +174,7 @@ namespace ManagementPanel.WizardOpc.Steps
                         }
                     }
 
-                    _serverToRequestGroup.Add(server, serverRequests.Values.ToArray());
+                    _serverToRequestGroup[server] = serverRequests.Values.ToArray();
                 }
             }
             catch (Exception e)

@@ -214,6 +214,8 @@ namespace ManagementPanel.WizardModbus.Steps
 
         private void CheckAndAddDevice(ComPortDescription comPort, int deviceAddress)
         {
+            //Устройство уже добавлено
+            if (comPort.DeviceDescriptions.Any(added => added.Address == deviceAddress)) return;
             var device = ((IModbusManagement)_serverManagement).CheckDeviceExistence(comPort, (byte)deviceAddress);
             if (device)
             {
@@ -263,7 +265,7 @@ namespace ManagementPanel.WizardModbus.Steps
                 var readValues = ((IModbusManagement)_serverManagement).ReadDeviceStr(device.Id)
                                                     .Select(tag => tag.AsBase())
                                                     .ToArray();
-                DeviceTagValues.Add(device.Id, new ObservableCollection<ITagValue>(readValues));
+                DeviceTagValues[device.Id] = new ObservableCollection<ITagValue>(readValues);
             }
         }
         #endregion
