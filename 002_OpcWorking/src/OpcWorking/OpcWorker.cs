@@ -462,7 +462,7 @@ namespace OpcWorking
             lock (_cash)
             {
                 //Подписка уже остановлена
-                if (!_cash.TryGetValue(subscriptionId, out cashSet)) return;
+                if (!Cash.TryGetValue(subscriptionId, out cashSet)) return;
                 foreach (var itemValueResult in values)
                 {
                     if (itemValueResult.Value == null)
