@@ -98,12 +98,12 @@ namespace Tests
             _fx.SetInput(40972, BitConverter.GetBytes((short)61));
             Dictionary<Guid, TagValueBase> cached;
             var state = device.TagDescriptions.Single(t => t.Name == "SCo_Код (Состояние)");
-            for (var i = 0; i < 100 && (!worker.TryReadFromCash(device, out cached) || !cached[state.Id].ValueBase.Equals((short)61)); i++)
+            for (var i = 0; i < 100 && (!worker.TryReadFromCache(device, out cached) || !cached[state.Id].ValueBase.Equals((short)61)); i++)
                 Thread.Sleep(100);
-            Assert.True(worker.TryReadFromCash(device, out cached));
+            Assert.True(worker.TryReadFromCache(device, out cached));
             Assert.Equal((short)61, cached[state.Id].ValueBase);
             worker.Stop(device);
-            Assert.False(worker.TryReadFromCash(device, out cached));
+            Assert.False(worker.TryReadFromCache(device, out cached));
             worker.Dispose();
         }
 

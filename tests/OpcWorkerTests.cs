@@ -46,11 +46,11 @@ namespace Tests
             var setPoint = setPoints.TagDescriptions.Single(t => t.Name == "Request3.SCi_Уставка_t");
             worker.Write(new OpcTag<float> { Name = setPoint.Name, Value = 23.5f }, setPoints);
             Dictionary<Guid, TagValueBase> cached;
-            Assert.True(worker.TryReadFromCash(setPoints, out cached));
+            Assert.True(worker.TryReadFromCache(setPoints, out cached));
             Assert.Equal(23.5f, cached[setPoint.Id].ValueBase);
 
             worker.Stop(setPoints);
-            Assert.False(worker.TryReadFromCash(setPoints, out cached));
+            Assert.False(worker.TryReadFromCache(setPoints, out cached));
             worker.Dispose();
         }
 
@@ -69,7 +69,7 @@ namespace Tests
             var setPoint = setPoints.TagDescriptions.Single(t => t.Name == "Request3.SCi_Уставка_h");
             worker.Write(new OpcTag<float> { Name = setPoint.Name, Value = 41.5f }, setPoints);
             Dictionary<Guid, TagValueBase> cached;
-            Assert.True(worker.TryReadFromCash(setPoints, out cached));
+            Assert.True(worker.TryReadFromCache(setPoints, out cached));
             Assert.Equal(41.5f, cached[setPoint.Id].ValueBase);
             Assert.Throws<FaultException<OperationFault>>(() => worker.Write(new OpcTag<float> { Name = "Request3.Нет_такого", Value = 1f }, setPoints));
 

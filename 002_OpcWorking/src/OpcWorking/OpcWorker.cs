@@ -32,7 +32,7 @@ namespace OpcWorking
         /// <summary>
         /// Кеш
         /// </summary>
-        private Dictionary<Guid, CashSet> _cash = new Dictionary<Guid, CashSet>();
+        private Dictionary<Guid, CacheSet> _cache = new Dictionary<Guid, CacheSet>();
 
         private readonly IOpcConnectionFactory _opcConnectionFactory;
 
@@ -40,12 +40,12 @@ namespace OpcWorking
         private Dictionary<Guid, Subscription> _opcSubscriptions;
 
         /// <summary>
-        /// Cash controller
+        /// Cache controller
         /// </summary>
-        public Dictionary<Guid, CashSet> Cash
+        public Dictionary<Guid, CacheSet> Cache
         {
-            get { return _cash; }
-            set { _cash = value; }
+            get { return _cache; }
+            set { _cache = value; }
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace OpcWorking
         /// <param name="subscriptionProject"></param>
         public void StartSubscription(string operationName, Subscription subscriptionProject)
         {
-            CashSet cashSet = CreateCash(subscriptionProject.Id);
+            CacheSet cacheSet = CreateCache(subscriptionProject.Id);
             var opcSubscription = GetSubscription(subscriptionProject);
             ItemValueResult[] results;
             try
@@ -441,7 +441,7 @@ namespace OpcWorking
                 CancelSubscription(subscriptionProject);
                 throw;
             }
-            cashSet.TagValues = results.Select(OpcTagValueBase).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
+            cacheSet.TagValues = results.Select(OpcTagValueBase).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
             opcSubscription.DataChanged += SubscriptionOnDataChanged;
 
             subscriptionProject.State = ManagementContract.SubscriptionStateEnum.RunTime;
@@ -458,20 +458,20 @@ namespace OpcWorking
             if (!(subscriptionHandle is Guid)) return;
 
             Guid subscriptionId = (Guid)subscriptionHandle;
-            CashSet cashSet;
-            lock (_cash)
+            CacheSet cacheSet;
+            lock (_cache)
             {
                 //Подписка уже остановлена
-                if (!Cash.TryGetValue(subscriptionId, out cashSet)) return;
+                if (!Cache.TryGetValue(subscriptionId, out cacheSet)) return;
                 foreach (var itemValueResult in values)
                 {
                     if (itemValueResult.Value == null)
                     {
-                        cashSet.TagValues.Remove(itemValueResult.ClientHandle is Guid ? (Guid)itemValueResult.ClientHandle : new Guid());
+                        cacheSet.TagValues.Remove(itemValueResult.ClientHandle is Guid ? (Guid)itemValueResult.ClientHandle : new Guid());
                         continue;
                     }
                     var tag = OpcTagValueBase(itemValueResult);
-                    cashSet.TagValues[tag.DescriptionId] = tag;
+                    cacheSet.TagValues[tag.DescriptionId] = tag;
                 }
             }
         }
@@ -498,7 +498,7 @@ namespace OpcWorking
             if (actualSubscription != null) server.CancelSubscription(actualSubscription);
             // ReSharper restore ConditionIsAlwaysTrueOrFalse
             if (server.Subscriptions.Count == 0) Disconnect(server);
-            DeleteSubscriptionFromCash(subscriptionProject.Id);
+            DeleteSubscriptionFromCache(subscriptionProject.Id);
             subscriptionProject.State = ManagementContract.SubscriptionStateEnum.DesignTime;
         }
 
@@ -580,36 +580,36 @@ namespace OpcWorking
                                                         String.Format("Сервер {0} отклонил запись тега {1}: {2}", server.Name, tagValue.Name, results[0].ResultID));
         }
 
-        public bool TryReadFromCash(ManagementContract.TagSource subscriptionProject, out Dictionary<Guid, ManagementContract.TagValueBase> readedValues)
+        public bool TryReadFromCache(ManagementContract.TagSource subscriptionProject, out Dictionary<Guid, ManagementContract.TagValueBase> readedValues)
         {
             readedValues = null;
             //Ищем подписку в кеше
-            CashSet subscriptionValues;
-            lock (_cash)
+            CacheSet subscriptionValues;
+            lock (_cache)
             {
-                if (!Cash.TryGetValue(subscriptionProject.Id, out subscriptionValues)) return false;
+                if (!Cache.TryGetValue(subscriptionProject.Id, out subscriptionValues)) return false;
                 readedValues = new Dictionary<Guid, ManagementContract.TagValueBase>(subscriptionValues.TagValues);
             }
             return true;
         }
 
-        public CashSet CreateCash(Guid subscriptionId)
+        public CacheSet CreateCache(Guid subscriptionId)
         {
-            var cashSet = new CashSet
+            var cacheSet = new CacheSet
             {
                 SubscriptionId = subscriptionId
             };
-            lock (_cash) Cash[subscriptionId] = cashSet;
-            return cashSet;
+            lock (_cache) Cache[subscriptionId] = cacheSet;
+            return cacheSet;
         }
 
-        private void DeleteSubscriptionFromCash(Guid subscriptionId)
+        private void DeleteSubscriptionFromCache(Guid subscriptionId)
         {
-            CashSet cashSet;
-            lock (_cash)
+            CacheSet cacheSet;
+            lock (_cache)
             {
-                if (!Cash.TryGetValue(subscriptionId, out cashSet)) return;
-                Cash.Remove(subscriptionId);
+                if (!Cache.TryGetValue(subscriptionId, out cacheSet)) return;
+                Cache.Remove(subscriptionId);
             }
         }
 

@@ -167,7 +167,7 @@ namespace PlantWorking
     {
       var worker = _workersProvider.Workers[plant.TagSource.GetType()];
       Dictionary<Guid, TagValueBase> tagValues;
-      if (!worker.TryReadFromCash(plant.TagSource, out tagValues))
+      if (!worker.TryReadFromCache(plant.TagSource, out tagValues))
       {
         tagValues = worker.Read(plant.TagSource).ToDictionary(opcTag => opcTag.DescriptionId);
       }

@@ -24,7 +24,7 @@ namespace ModbusWorking
         readonly IPortDispatcherFactory _portDispatcherFactory;
 
         //mutable
-        readonly Dictionary<Guid, CashSet> _cash;
+        readonly Dictionary<Guid, CacheSet> _cache;
 
         readonly Dictionary<Guid, INodeDispatcher> _portDispatchers;
 
@@ -34,7 +34,7 @@ namespace ModbusWorking
         Dictionary<TagListDescription, Func<ModbusTagDescription[]>> _standartTagMapDictionary;
 
         public ModbusWorker(NodeBase[] mNodes, IGuidProvider guidProvider, IAgentFactory agentFactory,
-            Dictionary<Guid, CashSet> cash, IPortDispatcherFactory portDispatcherFactory)
+            Dictionary<Guid, CacheSet> cache, IPortDispatcherFactory portDispatcherFactory)
         {
             _guidProvider = guidProvider;
 
@@ -51,7 +51,7 @@ namespace ModbusWorking
             _modbusHlp = new ModbusHlp(guidProvider);
             _agentFactory = agentFactory;
 
-            _cash = cash;
+            _cache = cache;
             _portDispatcherFactory = portDispatcherFactory;
 
             _portDispatchers = new Dictionary<Guid, INodeDispatcher>();
@@ -60,7 +60,7 @@ namespace ModbusWorking
 
         public ModbusWorker(NodeBase[] mNodes, IGuidProvider guidProvider, IAgentFactory agentFactory)
             : this(mNodes, guidProvider, agentFactory,
-            new Dictionary<Guid, CashSet>(),
+            new Dictionary<Guid, CacheSet>(),
             new DefaultPortDispatcherFactory(agentFactory, new ModbusHlp(guidProvider)))
         { }
 
@@ -254,8 +254,8 @@ namespace ModbusWorking
                 var node = GetNodeByDevice(device);
                 dispatcher = GetPortDispatcher(node);
 
-                var cashSet = new CashSet() { TagValues = dispatcher.ReadDevice(device) };
-                _cash[device.Id] = cashSet;
+                var cacheSet = new CacheSet() { TagValues = dispatcher.ReadDevice(device) };
+                _cache[device.Id] = cacheSet;
                 dispatcher.Devices[device.Id] = device;
 
                 return true;
@@ -285,12 +285,12 @@ namespace ModbusWorking
         {
             foreach (var devValue in freshValues)
             {
-                if (!_cash.ContainsKey(devValue.Key)) continue;
+                if (!_cache.ContainsKey(devValue.Key)) continue;
 
-                var cash = _cash[devValue.Key];
+                var cache = _cache[devValue.Key];
                 foreach (var tagValue in devValue.Value)
-                    cash.TagValues[tagValue.Key] = tagValue.Value;
-                cash.UpdateTime = DateTime.Now;
+                    cache.TagValues[tagValue.Key] = tagValue.Value;
+                cache.UpdateTime = DateTime.Now;
             }
 
         }
@@ -311,8 +311,8 @@ namespace ModbusWorking
                 CheckDispatcherActuality(dispatcher);
             }
 
-            if (_cash.ContainsKey(device.Id))
-                _cash.Remove(device.Id);
+            if (_cache.ContainsKey(device.Id))
+                _cache.Remove(device.Id);
 
         }
 
@@ -324,14 +324,14 @@ namespace ModbusWorking
             nodeDispatcher.Dispose();
         }
 
-        public bool TryReadFromCash(TagSource tagPackage, out Dictionary<Guid, TagValueBase> readedValues)
+        public bool TryReadFromCache(TagSource tagPackage, out Dictionary<Guid, TagValueBase> readedValues)
         {
             readedValues = null;
-            CashSet cashSet;
-            if (!_cash.TryGetValue(tagPackage.Id, out cashSet))
+            CacheSet cacheSet;
+            if (!_cache.TryGetValue(tagPackage.Id, out cacheSet))
                 return false;
 
-            readedValues = cashSet.TagValues;
+            readedValues = cacheSet.TagValues;
             return true;
         }
 

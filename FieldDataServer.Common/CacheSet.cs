@@ -6,9 +6,9 @@ namespace FieldDataServer
 /// <summary>
 /// Кэш данных
 /// </summary>
-public class CashSet
+public class CacheSet
 {
-    public CashSet()
+    public CacheSet()
     {
         TagValues = new Dictionary<Guid, TagValueBase>();
     }

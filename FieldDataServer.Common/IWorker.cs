@@ -55,6 +55,6 @@ namespace FieldDataServer
         /// <param name="tagPackage"></param>
         /// <returns>false - невозможно прочитать теги, так как подписка с таким Id не активна,
         /// true - во всех остальных случаях</returns>
-        bool TryReadFromCash(TagSource tagPackage, out Dictionary<Guid, TagValueBase> readedValues);
+        bool TryReadFromCache(TagSource tagPackage, out Dictionary<Guid, TagValueBase> readedValues);
     }
 }
