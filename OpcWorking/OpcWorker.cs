@@ -51,10 +51,10 @@ namespace OpcWorking
         /// <summary>
         /// ОРС рабочий
         /// </summary>
-        /// <param name="subsriptions"></param>
+        /// <param name="subscriptions"></param>
         /// <param name="opcConnectionFactory"></param>
-        public OpcWorker(IEnumerable<Subscription> subsriptions, IOpcConnectionFactory opcConnectionFactory)
-            : this(subsriptions, opcConnectionFactory, new DefaultGuidProvider())
+        public OpcWorker(IEnumerable<Subscription> subscriptions, IOpcConnectionFactory opcConnectionFactory)
+            : this(subscriptions, opcConnectionFactory, new DefaultGuidProvider())
         {
         }
 
@@ -63,12 +63,12 @@ namespace OpcWorking
         /// <summary>
         /// ОРС рабочий
         /// </summary>
-        /// <param name="subsriptions"></param>
+        /// <param name="subscriptions"></param>
         /// <param name="opcConnectionFactory"></param>
         /// <param name="guidProvider"></param>
-        public OpcWorker(IEnumerable<Subscription> subsriptions, IOpcConnectionFactory opcConnectionFactory, IGuidProvider guidProvider)
+        public OpcWorker(IEnumerable<Subscription> subscriptions, IOpcConnectionFactory opcConnectionFactory, IGuidProvider guidProvider)
         {
-            _opcSubscriptions = subsriptions.ToDictionary(subs => subs.Id);
+            _opcSubscriptions = subscriptions.ToDictionary(subs => subs.Id);
             _opcConnectionFactory = opcConnectionFactory;
             _guidProvider = guidProvider;
         }
@@ -163,9 +163,9 @@ namespace OpcWorking
         /// <returns></returns>
         public ManagementContract.SubscriptionProject[] GetOpcSubscriptions(string serverName)
         {
-            var subscriprtions = _opcSubscriptions.Values;
-            if (string.IsNullOrEmpty(serverName)) return subscriprtions.ToArray();
-            return subscriprtions.Where(subscription => subscription.ServerName == serverName).ToArray();
+            var subscriptions = _opcSubscriptions.Values;
+            if (string.IsNullOrEmpty(serverName)) return subscriptions.ToArray();
+            return subscriptions.Where(subscription => subscription.ServerName == serverName).ToArray();
         }
 
         /// <summary>
@@ -281,8 +281,7 @@ namespace OpcWorking
                 actualServer.CancelSubscription(opcSubscription);
                 if (actualServer.Subscriptions.Count == 0) Disconnect(actualServer);
             }
-            TagValue[] result = results.Select(OpcTagValueBase).ToArray();
-            return result;
+            return results.Select(ToTagValue).ToArray();
         }   
 
         /// <summary>
@@ -338,7 +337,7 @@ namespace OpcWorking
             }
         }
         
-        private TagValue OpcTagValueBase(ItemValue valueResult)
+        private TagValue ToTagValue(ItemValue valueResult)
         {
             TagValue result;
             switch (valueResult.Value.GetType().Name)
@@ -391,18 +390,18 @@ namespace OpcWorking
             {
                 ItemValueResult[] readedValues = new ItemValueResult[0];
                 var handle = _guidProvider.Next();
-                var mWaitHandle = new System.Threading.ManualResetEvent(false);
+                var waitHandle = new System.Threading.ManualResetEvent(false);
                 opcSubscription.Read(items, handle,
-                            (rh, ress) =>
+                            (requestHandle, values) =>
                                 {
-                                    if (handle.Equals(rh))
+                                    if (handle.Equals(requestHandle))
                                     {
-                                        readedValues = ress;
-                                        mWaitHandle.Set();
+                                        readedValues = values;
+                                        waitHandle.Set();
                                     }
                                 }, out request);
                 int DEFAULT_TIMEOUT = 1500;
-                if (!mWaitHandle.WaitOne(DEFAULT_TIMEOUT)) throw new TimeoutException();
+                if (!waitHandle.WaitOne(DEFAULT_TIMEOUT)) throw new TimeoutException();
                 //Теги без значения (плохое качество) не передаем
                 return readedValues.Where(value => value.Value != null).ToArray();
             }
@@ -441,7 +440,7 @@ namespace OpcWorking
                 CancelSubscription(subscriptionProject);
                 throw;
             }
-            cacheSet.TagValues = results.Select(OpcTagValueBase).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
+            cacheSet.TagValues = results.Select(ToTagValue).Cast<ManagementContract.TagValueBase>().ToDictionary(tag => tag.DescriptionId);
             opcSubscription.DataChanged += SubscriptionOnDataChanged;
 
             subscriptionProject.State = ManagementContract.SubscriptionStateEnum.RunTime;
@@ -470,7 +469,7 @@ namespace OpcWorking
                         cacheSet.TagValues.Remove(itemValueResult.ClientHandle is Guid ? (Guid)itemValueResult.ClientHandle : new Guid());
                         continue;
                     }
-                    var tag = OpcTagValueBase(itemValueResult);
+                    var tag = ToTagValue(itemValueResult);
                     cacheSet.TagValues[tag.DescriptionId] = tag;
                 }
             }
@@ -615,14 +614,13 @@ namespace OpcWorking
 
         public ManagementContract.TagSourceExpandedInfo[] GetTagSources()
         {
-            var result = GetOpcSubscriptions(null).                
+            return GetOpcSubscriptions(null).
                 Select(subscr => new ManagementContract.TagSourceExpandedInfo()
                     {
                         ParentName = subscr.ServerName,
                         TagSource = subscr
                     }
                 ).ToArray();
-            return result;
         }
 
         public ManagementContract.TagSource GetTagSource(Guid id)

@@ -18,7 +18,7 @@ namespace OpcWorking
                        };
         }
 
-        public static SubscriptionState DefaultSubscriptonState(string subscriptionName)
+        public static SubscriptionState DefaultSubscriptionState(string subscriptionName)
         {
             return new SubscriptionState
                        {ClientHandle = Guid.NewGuid().ToString(), 

@@ -17,8 +17,7 @@ namespace OpcWorking
             get
             {
                 var daFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                var fileName = Path.Combine(daFolder, "FieldDataService", this.fileName);
-                return fileName;
+                return Path.Combine(daFolder, "FieldDataService", fileName);
             }
         }
 
@@ -61,7 +60,7 @@ namespace OpcWorking
                 server.Connect();
                 if (!server.IsConnected) throw new Exception("Server connection fails");
                 var items = Browse(server, null);
-                var subscription = server.CreateSubscription(OpcHelper.DefaultSubscriptonState("Набор №1"));
+                var subscription = server.CreateSubscription(OpcHelper.DefaultSubscriptionState("Набор №1"));
                 if (subscription == null) throw new Exception();
                 var itemsToAdd = GetItems(items);
                 if (itemsToAdd.Length == 0) throw new Exception("There is no items for subscription");
@@ -101,11 +100,9 @@ namespace OpcWorking
 
         private Item[] GetItems(IEnumerable<BrowseElement> browseElements)
         {
-            Item[] itemsToAdd =
-                browseElements.Select(be => new ItemIdentifier(be.ItemPath, be.ItemName))
+            return browseElements.Select(be => new ItemIdentifier(be.ItemPath, be.ItemName))
                                 .Select(itemId => new Item(itemId)).
                                 ToArray();
-            return itemsToAdd;
         }
 
         public List<BrowseElement> Browse(IServer server, FieldDataServer.ManagementContract.OpcTagId itemId)
