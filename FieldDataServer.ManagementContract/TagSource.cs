@@ -19,9 +19,7 @@ namespace FieldDataServer.ManagementContract
 
         public override int GetHashCode()
         {
-            var hashCode = Id.GetHashCode();
-
-            return hashCode;
+            return Id.GetHashCode();
         }
 
         [DataMember]

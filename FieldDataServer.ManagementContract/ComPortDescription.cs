@@ -50,10 +50,10 @@ namespace FieldDataServer.ManagementContract
 
         public override bool HasConflict(NodeBase nd)
         {
-            var tcnd = nd as ComPortDescription;
-            if (tcnd == null)
+            var comPortDescription = nd as ComPortDescription;
+            if (comPortDescription == null)
                 return false;
-            return HasConflict(tcnd);
+            return HasConflict(comPortDescription);
         }
 
         public bool HasConflict(ComPortDescription comPort)

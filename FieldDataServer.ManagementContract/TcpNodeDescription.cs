@@ -18,8 +18,7 @@ namespace FieldDataServer.ManagementContract
         {
             get 
             {
-                var name = base.Name;
-                return name ?? new IPAddress(BitConverter.GetBytes(Address)) + ":" + Port;
+                return base.Name ?? new IPAddress(BitConverter.GetBytes(Address)) + ":" + Port;
             }
         }
 

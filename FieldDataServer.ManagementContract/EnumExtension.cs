@@ -4,7 +4,7 @@ namespace FieldDataServer.ManagementContract
 {
     public static class EnumExtension
     {
-        public static System.IO.Ports.Parity S(this Parity parity)
+        public static System.IO.Ports.Parity ToSystem(this Parity parity)
         {
             switch (parity)
             {
@@ -22,7 +22,7 @@ namespace FieldDataServer.ManagementContract
                     throw new ArgumentOutOfRangeException("parity");
             }
         }
-        public static System.IO.Ports.StopBits S(this StopBits stopBits)
+        public static System.IO.Ports.StopBits ToSystem(this StopBits stopBits)
         {
             switch (stopBits)
             {
@@ -38,7 +38,7 @@ namespace FieldDataServer.ManagementContract
                     throw new ArgumentOutOfRangeException("stopBits");
             }
         }
-        public static Parity S(this System.IO.Ports.Parity parity)
+        public static Parity ToContract(this System.IO.Ports.Parity parity)
         {
             switch (parity)
             {
@@ -57,7 +57,7 @@ namespace FieldDataServer.ManagementContract
             }
         }
 
-        public static StopBits S(this System.IO.Ports.StopBits stopBits)
+        public static StopBits ToContract(this System.IO.Ports.StopBits stopBits)
         {
             switch (stopBits)
             {
