@@ -42,10 +42,9 @@ namespace FieldDataServiceContract
 
         protected bool Equals(SvTagValueBase other)
         {
-            bool result1 = Id == other.Id && DescriptionId.Equals(other.DescriptionId);
-            bool result2 = String.Equals(Name, other.Name) && String.Equals(FullName, other.FullName);
-            bool result3 = Equals(ValueBase, other.ValueBase);
-            return result1 && result2 && result3;
+            return Id == other.Id && DescriptionId.Equals(other.DescriptionId) &&
+                   String.Equals(Name, other.Name) && String.Equals(FullName, other.FullName) &&
+                   Equals(ValueBase, other.ValueBase);
         }
 
         public override int GetHashCode()

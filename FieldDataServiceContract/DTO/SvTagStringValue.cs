@@ -37,10 +37,10 @@ namespace FieldDataServiceContract
 
         protected bool Equals(SvTagStringValue other)
         {
-            bool result1 = Id == other.Id && DescriptionId.Equals(other.DescriptionId);
-            bool result2 = String.Equals(Name, other.Name) && String.Equals(FullName, other.FullName);
-            bool result3 = String.Equals(Value, other.Value) && String.Equals(ValueType, other.ValueType);
-            return result1 && result2 && result3 && Timestamp.Equals(other.Timestamp);
+            return Id == other.Id && DescriptionId.Equals(other.DescriptionId) &&
+                   String.Equals(Name, other.Name) && String.Equals(FullName, other.FullName) &&
+                   String.Equals(Value, other.Value) && String.Equals(ValueType, other.ValueType) &&
+                   Timestamp.Equals(other.Timestamp);
         }
 
         public override int GetHashCode()

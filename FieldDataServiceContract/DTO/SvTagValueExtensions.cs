@@ -9,7 +9,7 @@ namespace FieldDataServiceContract
     {
         public static SvTagStringValue AsString(this SvTagValueBase svTagValue)
         {
-            var stringValue = new SvTagStringValue
+            return new SvTagStringValue
             {
                 DescriptionId = svTagValue.DescriptionId,
                 Name = svTagValue.Name,
@@ -19,8 +19,6 @@ namespace FieldDataServiceContract
                 Value = String.Format(CultureInfo.InvariantCulture, "{0}", svTagValue.ValueBase),
                 ValueType = svTagValue.ValueType
             };
-
-            return stringValue;
         }
 
         public static SvTagStringValue[] AsString(this IEnumerable<SvTagValueBase> svTagValues)
