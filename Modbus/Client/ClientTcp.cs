@@ -50,24 +50,23 @@ namespace Modbus
                     GetPdu(mbap, stream);
                     mbap = GetAndCheckMbapHeader(stream);
                 }
-                var responseAdu = new AduIp
+                return new AduIp
                 {
                     SessionId = mbap.SessionId,
                     UnitId = mbap.Address,
                     Pdu = GetPdu(mbap, stream)
                 };
-                return responseAdu;
             }
             catch (TimeoutException)
             {
-                string message = string.Format("Длина пакета не соответствует ожиданию");
+                string message = "Длина пакета не соответствует ожиданию";
                 var emptyAdu = new EmptyAduIp(request);
                 emptyAdu.MessageId = Journal.Trace(message, emptyAdu);
                 return emptyAdu;
             }
             catch (Exception)
             {
-                string message = string.Format("Неизвестная ошибка при чтении ответа");
+                string message = "Неизвестная ошибка при чтении ответа";
                 var emptyAdu = new EmptyAduIp(request);
                 emptyAdu.MessageId = Journal.Trace(message, emptyAdu);
                 return emptyAdu;

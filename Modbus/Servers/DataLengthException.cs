@@ -4,7 +4,7 @@ namespace Modbus.Servers
 {
     public class DataLengthException : ApplicationException
     {
-        public int ExpectedLangth { get; set; }
+        public int ExpectedLength { get; set; }
 
         public int ActualLength { get; set; }
 

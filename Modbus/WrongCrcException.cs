@@ -6,8 +6,8 @@ namespace Modbus
     {
         
 
-        public WrongCrcException(string messgae)
-            : base(messgae)
+        public WrongCrcException(string message)
+            : base(message)
         {
         }
 

@@ -22,8 +22,7 @@ namespace Modbus
         {
             get
             {
-                var wo = (byte)(_funcByte & ~FuncErrorMask);
-                return (FunctionCodeEnum)wo;
+                return (FunctionCodeEnum)(_funcByte & ~FuncErrorMask);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Modbus.Servers
         /// <summary>
         /// Словарь Дескрипторов запросов
         /// </summary>
-        private static readonly Dictionary<FunctionCodeEnum, RequestDescriptor> RequestDescriptors = GetResponsePduLengths();
+        private static readonly Dictionary<FunctionCodeEnum, RequestDescriptor> RequestDescriptors = GetRequestDescriptors();
 
         /// <summary>
         /// Класс для доступа к интерфейсу RS 485
@@ -175,7 +175,7 @@ namespace Modbus.Servers
         /// возвращает словарь Дескрипторов запросов
         /// </summary>
         /// <returns>Словарь Дескрипторов запросов</returns>
-        private static Dictionary<FunctionCodeEnum, RequestDescriptor> GetResponsePduLengths()
+        private static Dictionary<FunctionCodeEnum, RequestDescriptor> GetRequestDescriptors()
         {
             return new Dictionary<FunctionCodeEnum, RequestDescriptor>
                        {

@@ -30,13 +30,13 @@ namespace Modbus
         {
             if (HasError) return;
             StartAddress = BitHlp.ToUint16(adu.Pdu, 1);
-            var tmp = BitHlp.ToUint16(adu.Pdu, 3);
-            if (tmp != 0x0000 && tmp != 0xFF00)
+            var value = BitHlp.ToUint16(adu.Pdu, 3);
+            if (value != 0x0000 && value != 0xFF00)
             {
                 ErrorsCode = ErrorsEnum.IllegalDataValue;
                 return;
             }
-            Value = tmp == 0xFF00;
+            Value = value == 0xFF00;
         }
 
 

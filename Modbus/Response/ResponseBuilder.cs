@@ -64,16 +64,16 @@ namespace Modbus
 
         public static ResponseBase Create(ApplicationDataUnit responseAdu)
         {
-            var funcByte = new FuncCode(responseAdu.Pdu[0]);
-            var factoty = _factories[funcByte.Code];
-            return factoty.Normal(responseAdu);
+            var funcCode = new FuncCode(responseAdu.Pdu[0]);
+            var factory = _factories[funcCode.Code];
+            return factory.Normal(responseAdu);
         }
 
 
         public static ResponseBase GetFaultResponse(RequestBase request)
         {
-            var factoty = _factories[request.FunctionCode];
-            var responseBase = factoty.Fault(request);
+            var factory = _factories[request.FunctionCode];
+            var responseBase = factory.Fault(request);
 
             responseBase.UnitId = request.UnitId;
             responseBase.HasError = true;

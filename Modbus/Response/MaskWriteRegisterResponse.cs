@@ -7,7 +7,7 @@ namespace Modbus
 {
     public class MaskWriteRegisterResponse : ResponseBase
     {
-        public ushort RefferenceAddress { get; set; }
+        public ushort ReferenceAddress { get; set; }
         public ushort AndMask { get; set; }
         public ushort OrMask { get; set; }
 
@@ -23,7 +23,7 @@ namespace Modbus
         {
             if (HasError) return;
 
-            RefferenceAddress = Utils.BitHlp.ToUint16(adu.Pdu, 1);
+            ReferenceAddress = Utils.BitHlp.ToUint16(adu.Pdu, 1);
             AndMask = Utils.BitHlp.ToUint16(adu.Pdu, 3);
             OrMask = Utils.BitHlp.ToUint16(adu.Pdu, 5);
         }
@@ -32,7 +32,7 @@ namespace Modbus
         public override byte[] GetPdu()
         {
             var pdu = base.GetPdu().ToList();
-            pdu.AddRange(Utils.BitHlp.GetBytes(RefferenceAddress));
+            pdu.AddRange(Utils.BitHlp.GetBytes(ReferenceAddress));
             pdu.AddRange(Utils.BitHlp.GetBytes(AndMask));
             pdu.AddRange(Utils.BitHlp.GetBytes(OrMask));
 
@@ -41,13 +41,13 @@ namespace Modbus
 
         protected bool Equals(MaskWriteRegisterResponse other)
         {
-            return base.Equals(other) && RefferenceAddress == other.RefferenceAddress && AndMask == other.AndMask && OrMask == other.OrMask;
+            return base.Equals(other) && ReferenceAddress == other.ReferenceAddress && AndMask == other.AndMask && OrMask == other.OrMask;
         }
 
         public override int GetHashCode()
         {
             int hashCode = base.GetHashCode();
-            hashCode = (hashCode * 397) ^ RefferenceAddress.GetHashCode();
+            hashCode = (hashCode * 397) ^ ReferenceAddress.GetHashCode();
             hashCode = (hashCode * 397) ^ AndMask.GetHashCode();
             hashCode = (hashCode * 397) ^ OrMask.GetHashCode();
             return hashCode;

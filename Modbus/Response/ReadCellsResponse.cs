@@ -66,8 +66,7 @@ namespace Modbus
 
         public override int GetHashCode()
         {
-            var hashCode = base.GetHashCode();
-            return hashCode;
+            return base.GetHashCode();
         }
     }
 }

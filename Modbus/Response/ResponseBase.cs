@@ -81,13 +81,8 @@ namespace Modbus
 
         protected bool Equals(ResponseBase other)
         {
-            var Id = RequestId == other.RequestId;
-            bool UnitId = this.UnitId == other.UnitId;
-            bool hasError = this.HasError.Equals(other.HasError);
-            bool errorsCode = ErrorsCode == other.ErrorsCode;
-
-
-            return Id && UnitId && hasError && errorsCode;
+            return RequestId == other.RequestId && UnitId == other.UnitId &&
+                   HasError.Equals(other.HasError) && ErrorsCode == other.ErrorsCode;
         }
 
         public override int GetHashCode()

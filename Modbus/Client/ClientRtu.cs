@@ -41,8 +41,7 @@ namespace Modbus
             byte[] packet = request.GetBytes();
             stream.Write(packet, 0, packet.Length);
 
-            AduRtu result = ReadResponse(request, stream);
-            return result;
+            return ReadResponse(request, stream);
         }
 
         private byte GetAndCheckDeviceAddress(AduRtu request, IStream stream)
@@ -51,7 +50,7 @@ namespace Modbus
             if (address != request.UnitId)
             {
                 string message = "Адрес ответившего устройства не соответствует адресу запроса. Ожидается {" + request.UnitId + "} вместо {" + address + "}";
-                throw new DeviceAddressDismatchException(message) {Request = request, ReturnedAddress = address};
+                throw new DeviceAddressMismatchException(message) {Request = request, ReturnedAddress = address};
             }
             return address;
         }
@@ -94,16 +93,14 @@ namespace Modbus
 
         private byte GetExceptionCode(IStream stream)
         {
-            var errorException = (byte) stream.ReadByte();
-            return errorException;
+            return (byte) stream.ReadByte();
         }
 
         private void CheckCrc(AduRtu adu, IStream stream)
         {
             byte[] crc = StreamHlp.Read(stream, 2);
             byte[] expectedCrc = adu.GetCrc();
-            var sequenceEqual = expectedCrc.SequenceEqual(crc);
-            if (!sequenceEqual)
+            if (!expectedCrc.SequenceEqual(crc))
             {
                 var id = Journal.Trace(string.Format("Контролльная сумма не соответствует содержимому ответа. Ожидается [{0}, {1}] вместо [{2}, {3}] ", expectedCrc[0], expectedCrc[1], crc[0], crc[1]), adu);
                 adu.HasError = true;
@@ -202,7 +199,7 @@ namespace Modbus
                 long id = Journal.Trace(message, request);
                 return new EmptyAduRtu(request) {MessageId = id};
             }
-            catch (DeviceAddressDismatchException ex)
+            catch (DeviceAddressMismatchException ex)
             {
                 var message = string.Format(@"Адрес ответившего устройства {0} не совпадает с ожидаемым {1}", ex.ReturnedAddress, request.UnitId);
                 long id = Journal.Trace(message, request);
@@ -223,7 +220,7 @@ namespace Modbus
             }
             catch (TimeoutException)
             {
-                string message = string.Format("Длина пакета не соответствует ожиданию");
+                string message = "Длина пакета не соответствует ожиданию";
                 var emptyAdu = new EmptyAduRtu(request);
                 emptyAdu.MessageId = Journal.Trace(message, emptyAdu);
                 return emptyAdu;

@@ -210,7 +210,7 @@ namespace Modbus.Servers
 
             return new MaskWriteRegisterResponse
                        {
-                           RefferenceAddress = request.Address,
+                           ReferenceAddress = request.Address,
                            AndMask = request.AndMask,
                            OrMask = request.OrMask
                        };

@@ -9,7 +9,7 @@ namespace Modbus.Servers
     {
         private bool _onLine = false;
 
-        private TcpListener _tclListener;
+        private TcpListener _tcpListener;
         private Thread _listeningThread;
         private Thread _cleaningThread;
         private bool _cleaningInProcess;
@@ -36,8 +36,8 @@ namespace Modbus.Servers
         {
             if (_onLine) return;
             Agents = new List<Agent>();
-            _tclListener = new TcpListener(IPAddress.Parse(IpAddress), PortNumber);
-            _tclListener.Start();
+            _tcpListener = new TcpListener(IPAddress.Parse(IpAddress), PortNumber);
+            _tcpListener.Start();
             _onLine = true;
             _listeningThread = new Thread(Listening) { IsBackground = true };
             _listeningThread.Start();
@@ -51,24 +51,23 @@ namespace Modbus.Servers
         {
             while (_cleaningInProcess)
             {
-                List<Agent> asd = new List<Agent>();
+                List<Agent> disconnectedAgents = new List<Agent>();
                 lock (Agents)
                 {
                     foreach (var agent in Agents)
                     {
-                        if (!agent.Connection) asd.Add(agent);
+                        if (!agent.Connection) disconnectedAgents.Add(agent);
                     }
                 }
-                foreach (var agent in asd)
+                foreach (var agent in disconnectedAgents)
                 {
                     agent.Stop();
                 }
                 lock (Agents)
                 {
-                    foreach (var agent in asd) Agents.Remove(agent);
+                    foreach (var agent in disconnectedAgents) Agents.Remove(agent);
                 }
 
-                asd = null;
 
                 Thread.Sleep(1000);
             }
@@ -85,7 +84,7 @@ namespace Modbus.Servers
                 TcpClient client;
                 try
                 {
-                    client = _tclListener.AcceptTcpClient();
+                    client = _tcpListener.AcceptTcpClient();
                 }
                 catch (SocketException)
                 {
@@ -107,16 +106,12 @@ namespace Modbus.Servers
         public override void Stop()
         {
             _onLine = false;
-            _tclListener.Stop();
-
-
-
-            _onLine = false;
+            _tcpListener.Stop();
 
             StopThread(_listeningThread);
             _listeningThread = null;
 
-            _tclListener = null;
+            _tcpListener = null;
 
             _cleaningInProcess = false;
             StopThread(_cleaningThread);
@@ -171,11 +166,8 @@ namespace Modbus.Servers
 
         private static AduIp.MbapHeader GetMbapHeader(IStream stream)
         {
-            byte[] bytes = StreamHlp.Read(stream, 7);
-            var result = new AduIp.MbapHeader(bytes);
-
-
-            return result;
+            byte[] bytes = StreamHlp.Read(stream, AduIp.MbapHeader.MbapLength);
+            return new AduIp.MbapHeader(bytes);
         }
     }
 }

@@ -50,9 +50,7 @@ namespace Modbus
 
         protected bool Equals(ReadDiscretesResponse other)
         {
-            var baseEquals = base.Equals(other);
-            var discreetEquals = Values.EnumEquals(other.Values);
-            return baseEquals && discreetEquals;
+            return base.Equals(other) && Values.EnumEquals(other.Values);
         }
 
 

@@ -32,8 +32,7 @@ namespace Modbus.Servers
         /// <returns>Созданный экзмепляр</returns>
         public RequestBase Parse(ApplicationDataUnit requestAdu)
         {
-            RequestBase request = RequestBuilder.Create(requestAdu);
-            return request;
+            return RequestBuilder.Create(requestAdu);
         }
     }
 }

@@ -13,8 +13,8 @@ namespace Modbus
             int byteNumbers = registersNumbers*2;
             if (pdu.Length < 6 + byteNumbers) throw new ArgumentException("Длина пакета не соответствует ожиданию");
             if (byteNumbers != pdu[5]) throw new ArgumentException("Длина пакета с флагами не соответствует ожиданию");
-            byte[] founData = pdu.Skip(6).Take(byteNumbers).ToArray();
-            Values = Utils.BitHlp.ToUint16Array(founData);
+            byte[] valueBytes = pdu.Skip(6).Take(byteNumbers).ToArray();
+            Values = Utils.BitHlp.ToUint16Array(valueBytes);
         }
 
         public WriteMultipleRegistersRequest()
