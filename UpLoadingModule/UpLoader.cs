@@ -36,11 +36,11 @@ namespace UpLoadingModule
             }
 
             
-            var uploadconfig = GetConfiguration(uploadData.FieldDataserverName);
-            uploadconfig.UserName = uploadData.LoginData.Login;
-            uploadconfig.SiteName = uploadData.SiteName;
+            var uploadConfig = GetConfiguration(uploadData.FieldDataserverName);
+            uploadConfig.UserName = uploadData.LoginData.Login;
+            uploadConfig.SiteName = uploadData.SiteName;
 
-            Cetus.Upload(uploadconfig, AccessTicket).Wait();
+            Cetus.Upload(uploadConfig, AccessTicket).Wait();
         }
 
         private UploadConfig GetConfiguration(string fieldDataserverName)
@@ -51,10 +51,10 @@ namespace UpLoadingModule
             {
                 FieldId = pd.Id.ToString(),
                 Name = pd.Name,
-                ControllerDescription = DefineControllerDescritprion(pd)
+                ControllerDescription = DefineControllerDescription(pd)
             }).ToList();
 
-            var config = new UploadConfig
+            return new UploadConfig
             {
                 FieldDataServer = new FdsDescription
                 {
@@ -64,8 +64,6 @@ namespace UpLoadingModule
                     FieldUnits = fieldUnits
                 }
             };
-
-            return config;
         }
 
         public void Connect(LoginModel loginModel)
@@ -109,21 +107,19 @@ namespace UpLoadingModule
 
         public int AddFieldUnit(PlantDescription plant, int fdsId)
         {
-            var controllerDescription = DefineControllerDescritprion(plant);
-
             var fieldUnit = new FieldUnit
             {
                 FieldId = plant.Id.ToString(),
                 FieldDataServerId = fdsId,
                 Name = plant.Name,
-                ControllerDescription = controllerDescription
+                ControllerDescription = DefineControllerDescription(plant)
             };
 
             return Cetus.AddFieldUnit(fieldUnit, AccessTicket).Result;
         }
 
 
-        private ControllerDescription DefineControllerDescritprion(PlantDescription plant)
+        private ControllerDescription DefineControllerDescription(PlantDescription plant)
         {
             var templateName = _specificTagsForPlant.First(pair => plant.SvTags.Any(tag => tag.Id == pair.Key)).Value;
             return ControllerDescriptions.First(cd => cd.Type == templateName);
