@@ -15,8 +15,8 @@ namespace FieldResident
         public int FieldDataServerId;
         public Guid[] PlantIds;
 
-        private ChannelFactory<FieldDataServiceContract.IFieldDataServer> fdsChannelFactory;
-        private ChannelFactory<ICacheReceiver> cacheChannelFactory;
+        private ChannelFactory<FieldDataServiceContract.IFieldDataServer> _fdsChannelFactory;
+        private ChannelFactory<ICacheReceiver> _cacheChannelFactory;
         private FieldDataServiceContract.IFieldDataServer _fds;
         private ICacheReceiver _cache;
 
@@ -27,7 +27,7 @@ namespace FieldResident
                 if (_fds == null)
                 {
                     Trace.TraceInformation("Открываем канал FDS");
-                    _fds = fdsChannelFactory.CreateChannel();
+                    _fds = _fdsChannelFactory.CreateChannel();
                 }
                 return _fds;
             }
@@ -40,7 +40,7 @@ namespace FieldResident
                 if (_cache == null)
                 {
                     Trace.TraceInformation("Открываем канал Cache");
-                    _cache = cacheChannelFactory.CreateChannel();
+                    _cache = _cacheChannelFactory.CreateChannel();
                 }
                 return _cache;
             }
@@ -57,9 +57,9 @@ namespace FieldResident
         public void Start()
         {
             Trace.TraceInformation("Создаем канал для fds");
-            fdsChannelFactory = new ChannelFactory<FieldDataServiceContract.IFieldDataServer>("fds");
+            _fdsChannelFactory = new ChannelFactory<FieldDataServiceContract.IFieldDataServer>("fds");
             Trace.TraceInformation("Создаем канал для cache");
-            cacheChannelFactory = new ChannelFactory<ICacheReceiver>("cache");
+            _cacheChannelFactory = new ChannelFactory<ICacheReceiver>("cache");
             Trace.TraceInformation("Запуск таймера");
             _timer.Start(null);
         }

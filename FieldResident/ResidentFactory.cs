@@ -37,10 +37,8 @@ namespace FieldResident
 		{
 			Trace.TraceInformation("Создаем канал для plantManagement");
 			var cf = new ChannelFactory<IFieldDataServerManagement>("management");
-			IPlantManagement client = null;
-
 			Trace.TraceInformation("Открываем канал PlantManagement");
-			client = cf.CreateChannel();
+			IPlantManagement client = cf.CreateChannel();
 
 			PlantDescription[] plantDescriptions;
 			while (true)
@@ -60,12 +58,10 @@ namespace FieldResident
 
 		    ChannelCleaner.CloseChannel(client);
 
-			var plantIds = plantDescriptions
+			return plantDescriptions
 				.Where(p => p.State == PlantDescription.StateEnum.Started)
 				.Select(plant => plant.Id)
 				.ToArray();
-
-			return plantIds;
 		}
 
 		private static int GetResidentId()
