@@ -53,13 +53,12 @@ namespace FieldDataServer
 
         public static Config GetDefaultConfig()
         {
-            var config = new Config
+            return new Config
             {
                 SubscriptionProjects = new SubscriptionProject[0],
                 PlantDescriptions = new PlantDescription[0],
                 MNodes = new NodeBase[0]
             };
-            return config;
         }
 
         public override bool Equals(object obj)
@@ -75,10 +74,8 @@ namespace FieldDataServer
 
         protected bool Equals(Config other)
         {
-            var subscriptionProjectsEquals = SubscriptionProjects.EnumEquals(other.SubscriptionProjects);
-            var modbusEquals = MNodes.EnumEquals(other.MNodes);
-            var plantDescriptionsEquals = PlantDescriptions.EnumEquals(other.PlantDescriptions);
-            return subscriptionProjectsEquals && modbusEquals && plantDescriptionsEquals;
+            return SubscriptionProjects.EnumEquals(other.SubscriptionProjects) && MNodes.EnumEquals(other.MNodes) &&
+                   PlantDescriptions.EnumEquals(other.PlantDescriptions);
         }
 
         public override int GetHashCode()

@@ -26,9 +26,9 @@ namespace FieldDataServer
         public IPlantManagement PlantManagement { get { return _plantWorker; } }
 
         public FieldDataServer(IPlantWorker plantWorker, IModbusWorker modbusWorker, IOpcWorker opcWorker,
-            IUploader uploader, bool autotun = false)
+            IUploader uploader, bool autorun = false)
         {
-            Initialize(plantWorker, modbusWorker, opcWorker, autotun);
+            Initialize(plantWorker, modbusWorker, opcWorker, autorun);
             _uploader = uploader;
         }
 
@@ -169,8 +169,7 @@ namespace FieldDataServer
 
         public OpcTagId[] BrowseHierarchy(string serverName)
         {
-            var result = _opcWorker.BrowseHierarchy(serverName);
-            return result;
+            return _opcWorker.BrowseHierarchy(serverName);
         }
 
         public SubscriptionProject[] GetOpcSubscriptions(string serverName)

@@ -31,12 +31,11 @@ namespace FieldDataServer
         {
             var cetusChannelFactory = new ChannelFactory<ICetus>("Cetus");
             var authenticationChannelFactory = new ChannelFactory<IUserSideAuthentication>("Authentication");
-            var uploader = new UpLoader
+            return new UpLoader
             {
                 Cetus = cetusChannelFactory.CreateChannel(),
                 Authentication = authenticationChannelFactory.CreateChannel()
             };
-            return uploader;
         }
 
         public static ConfigProvider<Config> GetConfigProvider()
