@@ -13,24 +13,21 @@ namespace ModbusWorking
         {
             dynamic desc = nodeBase;
             Modbus.ClientBase client = GetClient(desc);
-            var agent = new Agent(client);
-            return agent;
+            return new Agent(client);
         }
 
        protected Modbus.ClientBase GetClient(TcpNodeDescription tcpNodeDescription) 
         {
-            var connFact = new Modbus.TcpConnectionFactory
+            var connectionFactory = new Modbus.TcpConnectionFactory
             {
                 IpEndPoint = new IPEndPoint(new IPAddress(tcpNodeDescription.Address), tcpNodeDescription.Port),
                 TimeOut = tcpNodeDescription.Timeout
             };
 
-            var client = new Modbus.ClientTcp
+            return new Modbus.ClientTcp
             {
-                ConnectionFactory = connFact
+                ConnectionFactory = connectionFactory
             };
-
-            return client;
         }
 
         protected Modbus.ClientBase GetClient(ComPortDescription comPortDescription)
@@ -41,23 +38,21 @@ namespace ModbusWorking
                 PortName = comPortDescription.PortName,
                 BaudRate = comPortDescription.BoudRate,
                 DataBits = comPortDescription.DataBits,
-                StopBits = sb[comPortDescription.StopBits],
-                Parity = p[comPortDescription.Parity],
+                StopBits = _stopBits[comPortDescription.StopBits],
+                Parity = _parities[comPortDescription.Parity],
                 WriteTimeout = comPortDescription.WriteTimeout,
                 ReadTimeout = comPortDescription.WriteTimeout,
             };
 
             var sp = new Modbus.SerialPortWrapper(serialPort);
 
-            var client = new Modbus.ClientRtu
+            return new Modbus.ClientRtu
             {
                 SerialPort = sp
             };
-
-            return client;
         }
 
-        private Dictionary<StopBits, System.IO.Ports.StopBits> sb = new Dictionary<StopBits, System.IO.Ports.StopBits>
+        private Dictionary<StopBits, System.IO.Ports.StopBits> _stopBits = new Dictionary<StopBits, System.IO.Ports.StopBits>
         { 
             { StopBits.None, System.IO.Ports.StopBits.None },
             { StopBits.One, System.IO.Ports.StopBits.One },
@@ -65,7 +60,7 @@ namespace ModbusWorking
             { StopBits.Two, System.IO.Ports.StopBits.Two } 
         };
 
-        private Dictionary<Parity, System.IO.Ports.Parity> p = new Dictionary<Parity, System.IO.Ports.Parity>
+        private Dictionary<Parity, System.IO.Ports.Parity> _parities = new Dictionary<Parity, System.IO.Ports.Parity>
         { 
             { Parity.None, System.IO.Ports.Parity.None },
             { Parity.Even, System.IO.Ports.Parity.Even },

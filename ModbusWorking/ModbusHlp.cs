@@ -148,12 +148,12 @@ namespace ModbusWorking
                 default:
                     if (valueType.StartsWith("String"))
                     {
-                        var charCountStrs = valueType.Length - "String".Length;
+                        var suffixLength = valueType.Length - "String".Length;
                         var indexFrom = "String".Length;
-                        var charCountStr = valueType.Substring(indexFrom, charCountStrs);
-                        var charCountStr2 = charCountStr.Trim('[', ']');
+                        var suffix = valueType.Substring(indexFrom, suffixLength);
+                        var charCountText = suffix.Trim('[', ']');
                         var charCount = 0;
-                        if (int.TryParse(charCountStr2, out charCount))
+                        if (int.TryParse(charCountText, out charCount))
                         {
                             return charCount;
                         }
@@ -192,16 +192,16 @@ namespace ModbusWorking
                 default:
                     if (valueType.StartsWith("String"))
                     {
-                        var charCountStrs = valueType.Length - "String".Length;
+                        var suffixLength = valueType.Length - "String".Length;
                         var indexFrom = "String".Length;
-                        var charCountStr = valueType.Substring(indexFrom, charCountStrs);
-                        var charCountStr2 = charCountStr.Trim('[', ']');
+                        var suffix = valueType.Substring(indexFrom, suffixLength);
+                        var charCountText = suffix.Trim('[', ']');
                         var charCount = 0;
-                        if (int.TryParse(charCountStr2, out charCount))
+                        if (int.TryParse(charCountText, out charCount))
                         {
                             var encoding = Encoding.GetEncoding("windows-1251");
-                            var charCountStr3 = charCount * 2;
-                            return encoding.GetString(source, 0, charCountStr3).Trim('\0');
+                            var byteCount = charCount * 2;
+                            return encoding.GetString(source, 0, byteCount).Trim('\0');
                         }
                     }
                     break;
@@ -249,20 +249,20 @@ namespace ModbusWorking
             var map = new Map { DeviceAddress = device.Address };
 
             // Отправка что холдинги
-            var tgs1 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.HoldingRegisters).ToArray();
-            Map.SetCellsToRange(tgs1, map.HoldingRegisters);
+            var holdingRegisterTags = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.HoldingRegisters).ToArray();
+            Map.SetCellsToRange(holdingRegisterTags, map.HoldingRegisters);
 
             // Отправка что представления входов
-            var tgs2 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.InputRegisters).ToArray();
-            Map.SetCellsToRange(tgs2, map.InputRegisters);
+            var inputRegisterTags = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.InputRegisters).ToArray();
+            Map.SetCellsToRange(inputRegisterTags, map.InputRegisters);
 
             // Отправка что катушки
-            var tgs3 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.Coils).Select(tag => tag.StartAddress).ToArray();
-            Map.SetCellsToRange(map.Coils, tgs3);
+            var coilAddresses = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.Coils).Select(tag => tag.StartAddress).ToArray();
+            Map.SetCellsToRange(map.Coils, coilAddresses);
 
             // Отправка что дискретные входы
-            var tgs4 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.DiscreteInputs).Select(tag => tag.StartAddress).ToArray();
-            Map.SetCellsToRange(map.DiscreteInputs, tgs4);
+            var discreteInputAddresses = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.DiscreteInputs).Select(tag => tag.StartAddress).ToArray();
+            Map.SetCellsToRange(map.DiscreteInputs, discreteInputAddresses);
 
             return map;
         }

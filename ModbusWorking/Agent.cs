@@ -93,10 +93,10 @@ namespace ModbusWorking
 
             ModbusTagDescription[] tags = device.TagDescriptions;
 
-            var slaveAdress = device.Address;
+            var slaveAddress = device.Address;
 
             return tags.Where(tag => tag.AccessRights.HasFlag(AccessRights.Read))
-                                      .Select((tag) => GetRequest(tag, slaveAdress))
+                                      .Select((tag) => GetRequest(tag, slaveAddress))
                                       .ToArray();
 
         }
@@ -198,15 +198,15 @@ namespace ModbusWorking
 
             result.Add(request);
 
-            foreach (var ks in orderedRequests)
+            foreach (var cell in orderedRequests)
             {
                 var lastKey = request.StartAddress + request.Quantity - 1;
 
-                var delta = ks.Key - lastKey;
+                var delta = cell.Key - lastKey;
 
                 if (delta > maxDelta)
                 {
-                    request = prototype(ks.Key);
+                    request = prototype(cell.Key);
                     result.Add(request);
                 }
                 else

@@ -93,7 +93,7 @@ namespace ModbusWorking
                 throw (ExcptnHlp.IdNotNullException(node.Id));
             CheckConflicts(node);
             node.Id = _guidProvider.Next();
-            (_nodes)[node.Id] = node;
+            _nodes[node.Id] = node;
             return node.Id;
         }
 
@@ -254,8 +254,7 @@ namespace ModbusWorking
                 var node = GetNodeByDevice(device);
                 dispatcher = GetPortDispatcher(node);
 
-                var cacheSet = new CacheSet() { TagValues = dispatcher.ReadDevice(device) };
-                _cache[device.Id] = cacheSet;
+                _cache[device.Id] = new CacheSet() { TagValues = dispatcher.ReadDevice(device) };
                 dispatcher.Devices[device.Id] = device;
 
                 return true;
@@ -349,16 +348,14 @@ namespace ModbusWorking
 
             CheckDispatcherActuality(dispatcher);
 
-            return values.Values.ToArray(); ;
+            return values.Values.ToArray();
         }
 
         public ModbusTagStringValue[] ReadDeviceStr(Guid deviceId)
         {
             var tagValues = ReadDevice(deviceId);
 
-            var stringValues = tagValues.Cast<ModbusTagValueBase>().Select(tag => tag.AsString()).ToArray();
-
-            return stringValues;
+            return tagValues.Cast<ModbusTagValueBase>().Select(tag => tag.AsString()).ToArray();
         }
 
 
@@ -371,8 +368,7 @@ namespace ModbusWorking
             try
             {
                 var tagList = GetStandartTagList(tagListId);
-                var tagLists = GetStandartTagMap(tagList);
-                var tag = tagLists.FirstOrDefault();
+                var tag = GetStandartTagMap(tagList).FirstOrDefault();
                 if (tag == null)
                     return false;
                 var device = new DeviceDescription

@@ -23,9 +23,7 @@ namespace ModbusWorking
             var agent = _agentFactory.GetAgent(node);
             var timer = new TimerWrapper(1000);
 
-            var res = new ModbusNodeDispatcher(agent, timer, _modbusHlp) { Id = node.Id };
-
-            return res;
+            return new ModbusNodeDispatcher(agent, timer, _modbusHlp) { Id = node.Id };
 
         }
     }
@@ -39,9 +37,7 @@ namespace ModbusWorking
             dynamic desc = nodeBase;
 
             var client = GetClient(desc);
-            var agent = new Agent(client);
-
-            return agent;
+            return new Agent(client);
         }
 
        

@@ -24,18 +24,18 @@ namespace ModbusWorking
         }
 
 
-        public static void SetCellsToRange(IEnumerable<ModbusTagDescription> grupTags, Dictionary<ushort, ushort?> registers)
+        public static void SetCellsToRange(IEnumerable<ModbusTagDescription> groupTags, Dictionary<ushort, ushort?> registers)
         {
-            var ranges = grupTags.Select((tag) => new{ start = tag.StartAddress, length = ModbusHlp.GetLength(tag.ValueType) }).ToArray();
-            var idxs = ranges.SelectMany((range) => Enumerable.Range(range.start, range.length))
+            var ranges = groupTags.Select((tag) => new{ start = tag.StartAddress, length = ModbusHlp.GetLength(tag.ValueType) }).ToArray();
+            var indexes = ranges.SelectMany((range) => Enumerable.Range(range.start, range.length))
                        .Select((i) => (ushort)i).ToArray();
 
-            SetCellsToRange(registers, idxs);
+            SetCellsToRange(registers, indexes);
         }
 
-        public static void SetCellsToRange<T>(Dictionary<ushort, T> range, ushort[] idxs)
+        public static void SetCellsToRange<T>(Dictionary<ushort, T> range, ushort[] indexes)
         {
-            foreach (var i in idxs)
+            foreach (var i in indexes)
                 range[i] = default(T);
         }
 
@@ -53,9 +53,7 @@ namespace ModbusWorking
 
             var byteBuffer = buffer.SelectMany(BitConverter.GetBytes).ToArray();
 
-            var res = ModbusHlp.GetValue(valueType, byteBuffer);
-
-            return res;
+            return ModbusHlp.GetValue(valueType, byteBuffer);
 
         }
 

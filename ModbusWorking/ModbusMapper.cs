@@ -19,23 +19,23 @@ namespace ModbusWorking
             var map = new Map {DeviceAddress = device.Address};
             
             // Отправка что холдинги
-            var tgs1 = tags.Where(tag => 
+            var holdingRegisterTags = tags.Where(tag => 
                 tag.ModbusRegion == ModbusRegionEnum.HoldingRegisters).ToArray();
-            Map.SetCellsToRange(tgs1, map.HoldingRegisters);
+            Map.SetCellsToRange(holdingRegisterTags, map.HoldingRegisters);
 
             // Отправка что представления входов
-            var tgs2 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.InputRegisters).ToArray();
-            Map.SetCellsToRange(tgs2, map.InputRegisters);
+            var inputRegisterTags = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.InputRegisters).ToArray();
+            Map.SetCellsToRange(inputRegisterTags, map.InputRegisters);
 
             // Отправка что катушки
-            var tgs3 = tags.Where(tag => 
+            var coilAddresses = tags.Where(tag => 
                 tag.ModbusRegion == ModbusRegionEnum.Coils).Select(tag => tag.StartAddress).ToArray();
-            Map.SetCellsToRange(map.Coils, tgs3);
+            Map.SetCellsToRange(map.Coils, coilAddresses);
 
             // Отправка что дискретные входы
-            var tgs4 = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.DiscreteInputs).
+            var discreteInputAddresses = tags.Where(tag => tag.ModbusRegion == ModbusRegionEnum.DiscreteInputs).
                     Select(tag => tag.StartAddress).ToArray();
-            Map.SetCellsToRange(map.DiscreteInputs, tgs4);
+            Map.SetCellsToRange(map.DiscreteInputs, discreteInputAddresses);
 
             return map;
         }

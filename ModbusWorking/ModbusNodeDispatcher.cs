@@ -103,14 +103,14 @@ namespace ModbusWorking
         public void DispatchRequests()
         {
            var devices = Devices.Values.ToArray();
-           var freshvalues = new Dictionary<Guid, Dictionary<Guid, TagValueBase>>();
+           var freshValues = new Dictionary<Guid, Dictionary<Guid, TagValueBase>>();
 
             foreach (var device in devices)
             {
-                freshvalues[device.Id] = ReadDevice(device);
+                freshValues[device.Id] = ReadDevice(device);
             }
 
-            OnValuesUpdated(freshvalues);
+            OnValuesUpdated(freshValues);
         }
 
         /// <summary>
@@ -125,10 +125,7 @@ namespace ModbusWorking
                 map = _agent.Read(device);
 
             var tags = device.TagDescriptions.Where(tag => tag.AccessRights.HasFlag(AccessRights.Read)).ToArray();
-            var valArr = _modbusHlp.GetTagValues(tags, map);
-
-            var values = valArr.Cast<TagValueBase>().ToDictionary(tag => tag.DescriptionId);
-            return values;
+            return _modbusHlp.GetTagValues(tags, map).Cast<TagValueBase>().ToDictionary(tag => tag.DescriptionId);
         }
 
         /// <summary>
@@ -173,23 +170,17 @@ namespace ModbusWorking
             switch (valueType)
             {
                 case "Int16":
-                    var int16 = (short)value;
-                    return new ushort[] {unchecked((ushort)int16)};
+                    return new ushort[] {unchecked((ushort)(short)value)};
                 case "UInt16":
-                    var uInt16 = (ushort)value;
-                    return new ushort[] { uInt16 };
+                    return new ushort[] { (ushort)value };
                 case "Int32":
-                    var int32 = (int)value;
-                    return BitHlp.ToRegisters(int32);
+                    return BitHlp.ToRegisters((int)value);
                 case "UInt32":
-                    var uInt32 = (uint)value;
-                    return BitHlp.ToRegisters(uInt32);
+                    return BitHlp.ToRegisters((uint)value);
                 case "Single":
-                    var single = (Single)value;
-                    return BitHlp.ToRegisters(single);
+                    return BitHlp.ToRegisters((Single)value);
                 case "Double":
-                    var Double = (Double)value;
-                    return BitHlp.ToRegisters(Double);
+                    return BitHlp.ToRegisters((Double)value);
                 default:
                     throw new ArgumentOutOfRangeException("valueType", valueType, "Не известный тип тега");
             }
@@ -204,10 +195,10 @@ namespace ModbusWorking
         /// </summary>
         public event TagValuesUpdateCallback ValuesUpdated;
 
-        private void OnValuesUpdated(Dictionary<Guid, Dictionary<Guid, TagValueBase>> freshvalues)
+        private void OnValuesUpdated(Dictionary<Guid, Dictionary<Guid, TagValueBase>> freshValues)
         {
             var handler = ValuesUpdated;
-            if (handler != null) handler(freshvalues);
+            if (handler != null) handler(freshValues);
         }
 
         #endregion
