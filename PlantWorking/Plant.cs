@@ -77,18 +77,16 @@ namespace PlantWorking
 
         public static Plant FromDescription(PlantDescription source)
         {
-            var plant = new Plant
+            return new Plant
                             {
                                 Id = source.Id, 
                                 Name = source.Name, 
                                 TagSource = source.TagSource, 
                                 SvTags = source.SvTags,
                                 Bindings = new SerializableDictionary<Guid, ParameterBinding>(source
-                                    .Bindings.ToDictionary(bndng => bndng.OutTagId)),
+                                    .Bindings.ToDictionary(binding => binding.OutTagId)),
                                 IsStarted = source.State == PlantDescription.StateEnum.Started
                             };
-
-            return plant;
         }
     }
 }

@@ -62,8 +62,8 @@ namespace PlantWorking
 
     public PlantDescription GetPlantDescription(string plantName)
     {
-      var plnt = Plants.Values.FirstOrDefault(p => p.Name == plantName);
-      return plnt == null ? null : plnt.GetDescription();
+      var plant = Plants.Values.FirstOrDefault(p => p.Name == plantName);
+      return plant == null ? null : plant.GetDescription();
     }
 
     public void CreatePlant(string plantName)
@@ -128,8 +128,6 @@ namespace PlantWorking
       {
         throw ExceptionHlp.OperationFaultException("GetTagDescriptions",
           "Не удалось найти Plant " + plantDescription.Name + "(Id = " + plantDescription.Id + ")");
-
-        return null;
       }
     }
 
@@ -160,7 +158,7 @@ namespace PlantWorking
 
     private static void CheckPlantStopped(Plant plant)
     {
-      if (plant.IsStarted) throw new PlantNotStappedException { PlantName = plant.Name, PlantId = plant.Id };
+      if (plant.IsStarted) throw new PlantNotStoppedException { PlantName = plant.Name, PlantId = plant.Id };
     }
 
     private Dictionary<Guid, TagValueBase> ReadValues(Plant plant)
@@ -178,11 +176,11 @@ namespace PlantWorking
     {
       var plant = GetPlant(plantDescription.Id);
       var worker = _workersProvider.Workers[tagSource.GetType()];
-      var ts = worker.GetTagSource(tagSource.Id);
+      var actualTagSource = worker.GetTagSource(tagSource.Id);
 
       CheckPlantStopped(plant);
 
-      plant.TagSource = ts;
+      plant.TagSource = actualTagSource;
       return plant.GetDescription();
     }
 
@@ -212,22 +210,20 @@ namespace PlantWorking
 
         return plant.GetDescription();
       }
-      catch (PlantNotFoundException tnfex)
+      catch (PlantNotFoundException ex)
       {
-        throw ExceptionHlp.OperationFaultException("BindTags", "Не обнаружена подписка с Id " + tnfex.PlantId);
+        throw ExceptionHlp.OperationFaultException("BindTags", "Не обнаружена подписка с Id " + ex.PlantId);
       }
     }
 
     private static void CheckTagExists(IEnumerable<ITagDescription> tags, Guid tagId)
     {
-      var any = tags.Any(tag => tag.Id == tagId);
-      if (!any) throw new TagNotFoundException { TagId = tagId };
+      if (!tags.Any(tag => tag.Id == tagId)) throw new TagNotFoundException { TagId = tagId };
     }
 
     private static void CheckTagExists(IEnumerable<SvTagDescription> svTags, Guid tagId)
     {
-      var any = svTags.Any(tag => tag.Id == tagId);
-      if (!any) throw new TagNotFoundException { TagId = tagId };
+      if (!svTags.Any(tag => tag.Id == tagId)) throw new TagNotFoundException { TagId = tagId };
     }
 
     public PlantDescription Start(PlantDescription plantDescription)
@@ -284,9 +280,9 @@ namespace PlantWorking
       Console.WriteLine("Workers: " + actualWorkers.Count);
       var source = new List<TagSourceExpandedInfo>();
 
-      foreach (var w in actualWorkers)
+      foreach (var worker in actualWorkers)
       {
-        var tags = w.GetTagSources();
+        var tags = worker.GetTagSources();
         Console.WriteLine("Tag sources :" + tags.Length);
         source.AddRange(tags);
       }
@@ -344,21 +340,21 @@ namespace PlantWorking
     private static ModbusTagValue<T> GetTagValue<T>(ITagDescription deviceTag, SvTagValueBase tagValue)
       where T : struct
     {
-      var tagValue1 = new ModbusTagValue<T>
+      var modbusTagValue = new ModbusTagValue<T>
       {
         DescriptionId = deviceTag.Id,
         Name = deviceTag.Name
       };
 
-      if (tagValue.ValueType == tagValue1.ValueType)
+      if (tagValue.ValueType == modbusTagValue.ValueType)
       {
-        tagValue1.ValueBase = tagValue.ValueBase;
+        modbusTagValue.ValueBase = tagValue.ValueBase;
       }
       else
       {
-        tagValue1.ValueBase = Convert.ChangeType(tagValue.ValueBase, typeof(T));
+        modbusTagValue.ValueBase = Convert.ChangeType(tagValue.ValueBase, typeof(T));
       }
-      return tagValue1;
+      return modbusTagValue;
     }
 
     private static ITagDescription GetBindedTag(Plant plant, SvTagDescription svTagDescription)
@@ -392,16 +388,12 @@ namespace PlantWorking
 
     public SvTagStringValue[] ReadStr(Guid plantId)
     {
-      var values = Read(plantId);
-      var stringTags = values.AsString();
-
-      return stringTags;
+      return Read(plantId).AsString();
     }
 
     public void WriteStr(Guid plantId, SvTagStringValue tagValue)
     {
-      var value = tagValue.AsBase();
-      Write(plantId, value);
+      Write(plantId, tagValue.AsBase());
     }
 
     public void PulseStr(Guid plantId, SvTagStringValue tagValue)
@@ -410,8 +402,8 @@ namespace PlantWorking
       {
         throw new ArgumentException("Операция возможна только для переменных типа Boolean");
       }
-      var bValue = tagValue.AsBase() as SvTagValue<bool>;
-      Pulse(plantId, bValue);
+      var boolTagValue = tagValue.AsBase() as SvTagValue<bool>;
+      Pulse(plantId, boolTagValue);
     }
 
     public void ExecuteComplexCommand(Guid plantId, ComplexCommand complexCommand)
@@ -434,8 +426,7 @@ namespace PlantWorking
     {
       if (command == null) return;
 
-      var value = command.Tag;
-      WriteStr(plantId, value);
+      WriteStr(plantId, command.Tag);
     }
 
     #endregion

@@ -46,9 +46,7 @@ namespace PlantWorking
           }
           else
           {
-            {
-              tag.ValueBase = Convert.ChangeType(sourceTag.ValueBase, typeof(T));
-            }
+            tag.ValueBase = Convert.ChangeType(sourceTag.ValueBase, typeof(T));
           }
         }
 

@@ -1,6 +1,0 @@
-namespace PlantWorking
-{
-    public class PlantNotStappedException: PlantOperationBaseException
-    {
-    }
-}

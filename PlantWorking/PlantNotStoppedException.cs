@@ -1,0 +1,6 @@
+namespace PlantWorking
+{
+    public class PlantNotStoppedException: PlantOperationBaseException
+    {
+    }
+}
