@@ -12,18 +12,18 @@ namespace ManagementPanel
                 return SingleIp(startIpAddress, stopIpAddress);
 
             var ips = new List<IPAddress>();
-            var ip1 = startIpAddress.GetAddressBytes();
-            var ip2 = stopIpAddress.GetAddressBytes();
+            var startBytes = startIpAddress.GetAddressBytes();
+            var stopBytes = stopIpAddress.GetAddressBytes();
             var snBytes = subnetMask.GetAddressBytes();
 
-            if (ip1.Length != ip2.Length)
+            if (startBytes.Length != stopBytes.Length)
                 return ips.ToArray();
 
-            var lastIndex = ip1.Length - 1;
+            var lastIndex = startBytes.Length - 1;
 
-            var start = ip1[lastIndex];
-            var stop = ip2[lastIndex];
-            var temp = (byte[]) ip1.Clone();
+            var start = startBytes[lastIndex];
+            var stop = stopBytes[lastIndex];
+            var temp = (byte[]) startBytes.Clone();
 
             for (int i = start; i <= stop; i++)
             {

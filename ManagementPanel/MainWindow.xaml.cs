@@ -373,12 +373,11 @@ namespace ManagementPanel
             string subscriptionName = GetDefaultSubscriptionName();
             string addedSubscriptionName = _opcObserverDataProvider.GetName(subscriptionName);
             if (string.IsNullOrEmpty(addedSubscriptionName)) return null;
-            SubscriptionProject newSubscriptionProject = new SubscriptionProject
+            return new SubscriptionProject
             {
                 Name = addedSubscriptionName,
                 ServerName = SelectedServer
             };
-            return newSubscriptionProject;
         }
 
 

@@ -125,12 +125,12 @@ namespace ManagementPanel
                 _idToItem.Add(item.Id, item);
                 _childToParent.Add(item.Id, Guid.Empty);
                 var deviceDescriptions = node.DeviceDescriptions;
-                foreach (var dd in deviceDescriptions)
+                foreach (var deviceDescription in deviceDescriptions)
                 {
-                    var deviceItem = new ModbusItem {Id = dd.Id, Name = dd.Name, Item = dd};
+                    var deviceItem = new ModbusItem {Id = deviceDescription.Id, Name = deviceDescription.Name, Item = deviceDescription};
                     _idToItem.Add(deviceItem.Id, deviceItem);
                     _childToParent.Add(deviceItem.Id, item.Id);
-                    var tagDescriptions = dd.TagDescriptions;
+                    var tagDescriptions = deviceDescription.TagDescriptions;
                     foreach (var tagDescription in tagDescriptions)
                     {
                         var tagItem = new ModbusItem

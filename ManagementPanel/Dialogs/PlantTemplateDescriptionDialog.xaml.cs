@@ -39,9 +39,9 @@ namespace ManagementPanel.Dialogs
         public void Initialize(IEnumerable<PlantTemplateDescription> plantTemplateDescriptions)
         {
             PlantTemplateDescriptions.Clear();
-            foreach (var pTD in plantTemplateDescriptions)
+            foreach (var plantTemplateDescription in plantTemplateDescriptions)
             {
-                PlantTemplateDescriptions.Add(pTD);
+                PlantTemplateDescriptions.Add(plantTemplateDescription);
             }
 
             SelectedPlantDescription.PlantName = "Установка N";

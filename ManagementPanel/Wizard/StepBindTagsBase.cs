@@ -125,10 +125,10 @@ namespace ManagementPanel.Wizard
 
                     ParameterBinding[] parameterBindings = PanelHlp.GetParameterBindings(bindedTags);
 
-                    var settedPlantDescription = ServerManagement.Bind(plantDescription, parameterBindings);
-                    if (settedPlantDescription == null) throw new Exception("Не удалось связать теги");
+                    var boundPlantDescription = ServerManagement.Bind(plantDescription, parameterBindings);
+                    if (boundPlantDescription == null) throw new Exception("Не удалось связать теги");
 
-                    var bindedTagsList = settedPlantDescription.Bindings.Select(
+                    var bindedTagsList = boundPlantDescription.Bindings.Select(
                             parameterBinding => new
                             {
                                 parameterBinding,

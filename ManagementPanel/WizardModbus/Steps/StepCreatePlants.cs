@@ -22,7 +22,7 @@ namespace ManagementPanel.WizardModbus.Steps
 
         protected override TagSource[] GetTagPackages()
         {
-            return ((IModbusManagement)ServerManagement).GetAllDevices();
+            return ServerManagement.GetAllDevices();
         }
 
         protected override string CreatePlant(TagSource tagPackage)
@@ -36,7 +36,7 @@ namespace ManagementPanel.WizardModbus.Steps
                 SelectedPlantTemplateDescription = new PlantTemplateDescription { PlantTemplateType = PlantTemplateType.SimplePump }
             };
 
-            ((IPlantManagement)ServerManagement).CreatePlant(addPlantForm);
+            ServerManagement.CreatePlant(addPlantForm);
 
             return plantName;
         }

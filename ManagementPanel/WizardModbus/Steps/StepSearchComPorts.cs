@@ -72,7 +72,7 @@ namespace ManagementPanel.WizardModbus
 
         private void Search()
         {
-            string[] systemComPorts = ((IModbusManagement)_serverManagement).GetSystemComPorts();
+            string[] systemComPorts = _serverManagement.GetSystemComPorts();
             foreach (string systemComPort in systemComPorts)
                 AddComPort(systemComPort);
         }
@@ -80,7 +80,7 @@ namespace ManagementPanel.WizardModbus
         private void Refresh()
         {
             ComPorts.Clear();
-            IEnumerable<string> portNames = ((IModbusManagement)_serverManagement).GetModbus()
+            IEnumerable<string> portNames = _serverManagement.GetModbus()
                                                                                   .Nodes.OfType<ComPortDescription>()
                                                                                   .Select(comPort => comPort.PortName);
             foreach (string portName in portNames)
@@ -92,7 +92,7 @@ namespace ManagementPanel.WizardModbus
         private void AddComPort(string systemComPort)
         {
             var comPort = new ComPortDescription(systemComPort);
-            ((IModbusManagement)_serverManagement).AddNode(comPort);
+            _serverManagement.AddNode(comPort);
         }
 
         #endregion

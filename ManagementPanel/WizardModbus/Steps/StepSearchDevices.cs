@@ -187,7 +187,7 @@ namespace ManagementPanel.WizardModbus.Steps
 
         private void SearchDevicesForAllComPorts()
         {
-            IEnumerable<ComPortDescription> comPorts = ((IModbusManagement)_serverManagement).GetModbus()
+            IEnumerable<ComPortDescription> comPorts = _serverManagement.GetModbus()
                                                                                              .Nodes.OfType<ComPortDescription>();
             foreach (ComPortDescription comPort in comPorts)
                 SearchComPortDevices(comPort);
@@ -196,7 +196,7 @@ namespace ManagementPanel.WizardModbus.Steps
         private void Refresh()
         {
             ComPorts.Clear();
-            IEnumerable<ComPortDescription> comPorts = ((IModbusManagement)_serverManagement).GetModbus()
+            IEnumerable<ComPortDescription> comPorts = _serverManagement.GetModbus()
                                                                                              .Nodes.OfType<ComPortDescription>();
             foreach (ComPortDescription comPort in comPorts)
             {
@@ -216,11 +216,11 @@ namespace ManagementPanel.WizardModbus.Steps
         {
             //Устройство уже добавлено
             if (comPort.DeviceDescriptions.Any(added => added.Address == deviceAddress)) return;
-            var device = ((IModbusManagement)_serverManagement).CheckDeviceExistence(comPort, (byte)deviceAddress);
+            var device = _serverManagement.CheckDeviceExistence(comPort, (byte)deviceAddress);
             if (device)
             {
                 var newDevice = new DeviceDescription { Address = (byte)deviceAddress, SupportGroupRequest = true };
-                ((IModbusManagement)_serverManagement).AddDevice(comPort.Id, newDevice, true);
+                _serverManagement.AddDevice(comPort.Id, newDevice, true);
             }
         }
 
@@ -262,7 +262,7 @@ namespace ManagementPanel.WizardModbus.Steps
             DeviceDescription[] devices = comPort.DeviceDescriptions;
             foreach (DeviceDescription device in devices)
             {
-                var readValues = ((IModbusManagement)_serverManagement).ReadDeviceStr(device.Id)
+                var readValues = _serverManagement.ReadDeviceStr(device.Id)
                                                     .Select(tag => tag.AsBase())
                                                     .ToArray();
                 DeviceTagValues[device.Id] = new ObservableCollection<ITagValue>(readValues);

@@ -238,14 +238,14 @@ namespace ManagementPanel.WizardOpc.Steps
         /// </summary>
         private void CheckSubscriptions()
         {
-            var subscritpionName = string.Empty;
+            var subscriptionName = string.Empty;
 
             try
             {
                 //Проверка данных подписок
                 foreach (var subscription in Subscriptions)
                 {
-                    subscritpionName = subscription.Name;
+                    subscriptionName = subscription.Name;
 
                     var tagValues = GetTagValuesForSubscription(subscription);
                     SubscriptionToTagValues.Add(subscription.Name, tagValues);
@@ -255,7 +255,7 @@ namespace ManagementPanel.WizardOpc.Steps
             catch (Exception e)
             {
                 throw new Exception(string.Format("Ошибка при запросе данных по подписке {0}. {1}\n", 
-                    subscritpionName, e.Message));
+                    subscriptionName, e.Message));
             }       
         }
        
@@ -338,9 +338,9 @@ namespace ManagementPanel.WizardOpc.Steps
             if ((tagValues != null) && (!tagValues.Any()))
                 ResultMessageBySubscription.Add(subscription.Name, string.Format("{0} : Отсутствуют данные по подписке.\n", subscription.Name));
 
-            var sucessTagValues = tagValues != null && tagValues.All(opcTagValue => opcTagValue.QualitySpecified && opcTagValue.IsGood);
+            var successTagValues = tagValues != null && tagValues.All(opcTagValue => opcTagValue.QualitySpecified && opcTagValue.IsGood);
 
-            if(!sucessTagValues)          
+            if(!successTagValues)          
                 ResultMessageBySubscription.Add(subscription.Name, string.Format("{0} : Не все теги подписки имеют признак качества Good.\n", subscription.Name));
         }
 
@@ -405,9 +405,7 @@ namespace ManagementPanel.WizardOpc.Steps
                     Id = opcTagId.Id, Name = opcTagId.Name, Path = opcTagId.Path, ValueType = opcTagId.ValueType
                 }));
             }
-            var result = opcTagDescriptions.ToArray();
-
-            return result;
+            return opcTagDescriptions.ToArray();
         }
 
         #endregion
