@@ -81,7 +81,7 @@ namespace ManagementPanel.WizardModbus
         {
             ComPorts.Clear();
             IEnumerable<string> portNames = _serverManagement.GetModbus()
-                                                                                  .Nodes.OfType<ComPortDescription>()
+                                                             .Nodes.OfType<ComPortDescription>()
                                                                                   .Select(comPort => comPort.PortName);
             foreach (string portName in portNames)
             {

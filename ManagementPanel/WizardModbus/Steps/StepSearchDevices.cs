@@ -188,7 +188,7 @@ namespace ManagementPanel.WizardModbus.Steps
         private void SearchDevicesForAllComPorts()
         {
             IEnumerable<ComPortDescription> comPorts = _serverManagement.GetModbus()
-                                                                                             .Nodes.OfType<ComPortDescription>();
+                                                                        .Nodes.OfType<ComPortDescription>();
             foreach (ComPortDescription comPort in comPorts)
                 SearchComPortDevices(comPort);
         }
@@ -197,7 +197,7 @@ namespace ManagementPanel.WizardModbus.Steps
         {
             ComPorts.Clear();
             IEnumerable<ComPortDescription> comPorts = _serverManagement.GetModbus()
-                                                                                             .Nodes.OfType<ComPortDescription>();
+                                                                        .Nodes.OfType<ComPortDescription>();
             foreach (ComPortDescription comPort in comPorts)
             {
                 ComPorts.Add(comPort);
@@ -216,8 +216,8 @@ namespace ManagementPanel.WizardModbus.Steps
         {
             //Устройство уже добавлено
             if (comPort.DeviceDescriptions.Any(added => added.Address == deviceAddress)) return;
-            var device = _serverManagement.CheckDeviceExistence(comPort, (byte)deviceAddress);
-            if (device)
+            var deviceExists = _serverManagement.CheckDeviceExistence(comPort, (byte)deviceAddress);
+            if (deviceExists)
             {
                 var newDevice = new DeviceDescription { Address = (byte)deviceAddress, SupportGroupRequest = true };
                 _serverManagement.AddDevice(comPort.Id, newDevice, true);
