@@ -23,41 +23,41 @@ namespace ModbusWorking
             var segneticsTagDescrs = new List<ModbusTagDescription>(100);
 
             //дискретные выходы discrete inputs
-            string[] coilTags =
+            string[] discreteInputTags =
             {
                 "SCo_Зима/~Лето", "SCo_Дист/~Мест", "SCo_Таймер", "SCo_Блокировка", "SCo_Пуск/~Стоп",
                 "SCo_Локальный_~Пуск/Стоп"
             };
-            var coilTagsDescr = GetTagsGroup(coilTags, typeof (Boolean).Name, 14336, 1, ModbusRegionEnum.DiscreteInputs);
-            segneticsTagDescrs.AddRange(coilTagsDescr);
+            var discreteInputTagsDescr = GetTagsGroup(discreteInputTags, typeof (Boolean).Name, 14336, 1, ModbusRegionEnum.DiscreteInputs);
+            segneticsTagDescrs.AddRange(discreteInputTagsDescr);
 
             //дискретные входы coils
-            string[] discretTags =
+            string[] coilTags =
             {
                 "SCi_Дист/Мест", "SCi_Таймер", "SCi_Пуск", "SCi_Стоп", "SCi_Сброс_аварии", "SCi_Блокировка"
             };
-            var discretTagsDescr = GetTagsGroup(discretTags, typeof (Boolean).Name, 15360, 1, ModbusRegionEnum.Coils);
-            segneticsTagDescrs.AddRange(discretTagsDescr);
+            var coilTagsDescr = GetTagsGroup(coilTags, typeof (Boolean).Name, 15360, 1, ModbusRegionEnum.Coils);
+            segneticsTagDescrs.AddRange(coilTagsDescr);
 
             //входные регистры input registers
-            string[] slInput =
+            string[] codeTags =
             {
                 "SCADA", "Version", "SCo_Код (SCADA)", "SCo_Код (CPU)", "SCo_Код (Аварии)", "SCo_Код (SENS)"
             };
-            var inputRegisterTagsDescr1 = GetTagsGroup(slInput, typeof(Int32).Name, 40960, 2, ModbusRegionEnum.InputRegisters);
-            segneticsTagDescrs.AddRange(inputRegisterTagsDescr1);
+            var codeTagsDescr = GetTagsGroup(codeTags, typeof(Int32).Name, 40960, 2, ModbusRegionEnum.InputRegisters);
+            segneticsTagDescrs.AddRange(codeTagsDescr);
             
             segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCo_Код (Состояние)" }, typeof(Int16).Name, 40972, 1, ModbusRegionEnum.InputRegisters));
             segneticsTagDescrs.AddRange(GetTagsGroup(
                     new[] { "SCo_Код (Отключение)", "SCo_Код (Расположение)", "SCo_Код (Программа)", "SCo_Код (MV)" }, 
                     typeof(Int32).Name, 40973, 2, ModbusRegionEnum.InputRegisters));
-            string[] slTemp =
+            string[] sensorTags =
             {
                 "SCo_t_(наружная)", "SCo_t_(канала)", "SCo_t_(обр_воды)", "SCo_t_(помещения)", "SCo_t_(вытяжки)",
                 "SCo_Влажность", "SCo_Расход_Приток", "SCo_Расход_Вытяжка", "SCo_CO2", "SCo_PDS_Рекуперат", "SCo_t_(обр_воды2)"
             };
-            var tempRegistersTagsDescr = GetTagsGroup(slTemp, typeof(float).Name, 40993, 2, ModbusRegionEnum.InputRegisters);
-            segneticsTagDescrs.AddRange(tempRegistersTagsDescr);
+            var sensorTagsDescr = GetTagsGroup(sensorTags, typeof(float).Name, 40993, 2, ModbusRegionEnum.InputRegisters);
+            segneticsTagDescrs.AddRange(sensorTagsDescr);
             
             segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCo_Уставка_t", "SCo_Уставка_h", "SCo_Уставка_CO2" }, typeof (float).Name, 41023, 2, ModbusRegionEnum.InputRegisters));
             segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCo_Уставка_tзл", "SCo_Уставка_ВГ" }, typeof(Int16).Name, 41029, 1, ModbusRegionEnum.InputRegisters));
@@ -67,13 +67,13 @@ namespace ModbusWorking
             segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCo_max_(Уст_tзл)", "SCo_min_(Уст_tзл)" }, typeof(Int16).Name, 41059, 1, ModbusRegionEnum.InputRegisters));
             segneticsTagDescrs.AddRange(GetTagsGroup(new[] { "SCo_max_(Задатчик)", "SCo_min_(Задатчик)" }, typeof(float).Name, 41061, 2, ModbusRegionEnum.InputRegisters));
             
-            string[] daStatus =
+            string[] statusTags =
             {
                 "SCo_Status_ЖП", "SCo_Status_ЖВ", "SCo_Status_ВП", "SCo_Status_ВВ", "SCo_Status_ВоКал", "SCo_Status_Насос",
                 "SCo_Status_ЭКал", "SCo_Status_Рекуп", "SCo_Status_СмЗасл", "SCo_Status_Увлаж", "SCo_Status_Охлад"
             };
-            var daStatusTagsDescr = GetTagsGroup(daStatus, typeof (Int16).Name, 41081, 1, ModbusRegionEnum.InputRegisters);
-            segneticsTagDescrs.AddRange(daStatusTagsDescr);
+            var statusTagsDescr = GetTagsGroup(statusTags, typeof (Int16).Name, 41081, 1, ModbusRegionEnum.InputRegisters);
+            segneticsTagDescrs.AddRange(statusTagsDescr);
 
             string[] electrodrivesPosition =
             {
@@ -148,16 +148,16 @@ namespace ModbusWorking
 
         private List<ModbusTagDescription> DefaultOwenTrm133MTags()
         {
-            var version1Indexes = Enumerable.Range(1, 6).ToArray();
-            var dr1Indexes = Enumerable.Range(1, 8).ToArray();
+            var outputIndexes = Enumerable.Range(1, 6).ToArray();
+            var inputIndexes = Enumerable.Range(1, 8).ToArray();
 
 
             var tagDescriptions = new List<ModbusTagDescription>(60);
 
-            tagDescriptions.AddRange(GetTagsGroup("Сост ВУ{0}", version1Indexes, typeof(float), 0, 2, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Безоп сост ВУ{0}", version1Indexes, typeof (float), 12, 2, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Вход {0}", dr1Indexes, typeof(float), 24, 2, ModbusRegionEnum.InputRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Полоса Фильтра{0}", dr1Indexes, typeof (float), 40, 2, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Сост ВУ{0}", outputIndexes, typeof(float), 0, 2, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Безоп сост ВУ{0}", outputIndexes, typeof (float), 12, 2, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Вход {0}", inputIndexes, typeof(float), 24, 2, ModbusRegionEnum.InputRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Полоса Фильтра{0}", inputIndexes, typeof (float), 40, 2, ModbusRegionEnum.HoldingRegisters));
             tagDescriptions.AddRange(GetTagsGroup(new[]{ "Имя устройства", "Версия прошивки", "Версия Программы" },
                 typeof(String).Name + "[8]", 58, 8, ModbusRegionEnum.InputRegisters));
             tagDescriptions.AddRange(GetTagsGroup(new []{"Уставк Тпр ЗД", "Уставк Тпр ЗН", "Уставк Тпр Л", "Тзима/лето", "Тнач охл", "Тпрогр ВК" }, // 6 tags
@@ -173,8 +173,8 @@ namespace ModbusWorking
             });
             tagDescriptions.AddRange(GetTagsGroup(new[]{"Логика Дискр Вх", "Пост Ф ДребКонт" }, // 2 tags
                 typeof(ushort).Name, 289, 1, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", version1Indexes, typeof(ushort), 291, 1, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Мин имп ШИМ ВУ{0}", version1Indexes, typeof(ushort), 297, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Период ШИМ ВУ{0}", outputIndexes, typeof(ushort), 291, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Мин имп ШИМ ВУ{0}", outputIndexes, typeof(ushort), 297, 1, ModbusRegionEnum.HoldingRegisters));
              tagDescriptions.Add(new ModbusTagDescription
             {
                 Id = _guidProvider.Next(),
@@ -184,8 +184,8 @@ namespace ModbusWorking
                 StartAddress = 303,
                 ValueType = typeof(ushort).Name
             });
-            tagDescriptions.AddRange(GetTagsGroup("Тип датчика {0}", dr1Indexes, typeof(ushort), 304, 1, ModbusRegionEnum.HoldingRegisters));
-            tagDescriptions.AddRange(GetTagsGroup("Пост Фильтра {0}", dr1Indexes, typeof(Int16), 312, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Тип датчика {0}", inputIndexes, typeof(ushort), 304, 1, ModbusRegionEnum.HoldingRegisters));
+            tagDescriptions.AddRange(GetTagsGroup("Пост Фильтра {0}", inputIndexes, typeof(Int16), 312, 1, ModbusRegionEnum.HoldingRegisters));
 
             tagDescriptions.Add(new ModbusTagDescription
             {
@@ -260,13 +260,13 @@ namespace ModbusWorking
         }
 
         public ModbusTagDescription[] GetTagsGroup(string nameFormat,
-            IEnumerable<int> idxs,
+            IEnumerable<int> indexes,
                 Type valueType,
             ushort startAddress, 
             ushort step,
             ModbusRegionEnum region)
         {
-            var tagNames = idxs.Select(idx => string.Format(nameFormat, idx)).ToArray();
+            var tagNames = indexes.Select(idx => string.Format(nameFormat, idx)).ToArray();
             var addresses =
                 Enumerable.Range(0, tagNames.Length)
                           .Select(idx => (ushort)(startAddress + idx*step))
