@@ -103,7 +103,7 @@ namespace ManagementPanel.WizardOpc.Steps
 
         public override void Work()
         {
-            string testTagName;
+            string resultMessages;
 
             try
             {
@@ -114,7 +114,7 @@ namespace ManagementPanel.WizardOpc.Steps
                 RefreshSubscriptions();
                 CheckSubscriptions();
 
-                testTagName = ResultMessageBySubscription.Aggregate(string.Empty, (current, resultMessage) => current + resultMessage.Value);
+                resultMessages = ResultMessageBySubscription.Aggregate(string.Empty, (current, resultMessage) => current + resultMessage.Value);
             }
             catch (Exception e)
             {
@@ -131,7 +131,7 @@ namespace ManagementPanel.WizardOpc.Steps
             OnFinished(new FinishedEventArgs
             {
                 HasError = false,
-                Message = string.IsNullOrEmpty(testTagName) ? SuccessMessage : testTagName
+                Message = string.IsNullOrEmpty(resultMessages) ? SuccessMessage : resultMessages
             });
         }
 
