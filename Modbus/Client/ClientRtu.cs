@@ -71,7 +71,7 @@ namespace Modbus
             if (!ResponsePduLength.TryGetValue(functionCode.Code, out responsePduLength))
             {
                 var buffer = new byte[100];
-                int length = stream.Read(buffer, 0, 100);
+                int length = stream.Read(buffer, 0, buffer.Length);
                 packet.AddRange(buffer.Take(length));
                 hasError = true;
                 return packet.ToArray();
