@@ -56,7 +56,7 @@ namespace PlantWorking
             return Id.Equals(other.Id) 
                 && string.Equals(Name, other.Name) 
                 && Equals(TagSource, other.TagSource)
-                && SvTags.SequenceEqual(other.SvTags);
+                && SvTags.EnumEquals(other.SvTags);
         }
 
         public override int GetHashCode()

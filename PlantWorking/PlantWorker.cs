@@ -198,15 +198,16 @@ namespace PlantWorking
 
         var tagSource = plant.TagSource;
 
-        plant.Bindings.Clear();
-
         foreach (var bind in binds)
         {
           CheckTagExists(plant.SvTags, bind.OutTagId);
           CheckTagExists(tagSource.Tags, bind.InTagId);
-
-          plant.Bindings[bind.OutTagId] = bind;
         }
+
+        plant.Bindings.Clear();
+
+        foreach (var bind in binds)
+          plant.Bindings[bind.OutTagId] = bind;
 
         return plant.GetDescription();
       }
@@ -305,6 +306,7 @@ namespace PlantWorking
     private void Write(SvTagValueBase tagValue, Plant plant)
     {
       CheckPlantStarted(plant);
+      CheckTagExists(plant.SvTags, tagValue.DescriptionId);
       var svTagDescription = plant.SvTags.FirstOrDefault(tag => tag.Id == tagValue.DescriptionId);
       var deviceTag = GetBindedTag(plant, svTagDescription);
       var tagValueBase = GetModbusTagValue(tagValue, deviceTag);
