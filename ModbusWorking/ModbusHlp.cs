@@ -221,6 +221,8 @@ namespace ModbusWorking
             {
                 case "Boolean":
                     return true;
+                case "Byte":
+                    return (Byte)1;
                 case "Int16":
                     return (Int16)1;
                 case "UInt16":
