@@ -30,7 +30,7 @@ namespace Modbus
             unchecked
             {
                 int hashCode = UnitId.GetHashCode();
-                hashCode = (hashCode * 397) ^ (Pdu != null ? Pdu.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (Pdu != null ? Pdu.Length : 0);
                 hashCode = (hashCode * 397) ^ SessionId.GetHashCode();
                 hashCode = (hashCode * 397) ^ HasError.GetHashCode();
                 hashCode = (hashCode * 397) ^ MessageId.GetHashCode();

@@ -128,8 +128,10 @@ namespace Modbus
                     stream.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                foreach (AduIp emptyAdu in result.Values.Where(adu => adu.HasError && adu.MessageId == 0))
+                    emptyAdu.MessageId = Journal.Trace("Не удалось подключиться: " + ex.Message, emptyAdu);
                 return result;
             }
             return result;

@@ -31,8 +31,7 @@ namespace Modbus
         {
             if (_tcpClient == null)
                 return;
-            if (_tcpClient.Connected)
-                _tcpClient.Close();
+            _tcpClient.Close();
             _tcpClient = null;
         }
 

@@ -51,7 +51,7 @@ namespace Modbus
         protected bool Equals(ReadWriteMultipleRegistersRequest other)
         {
             return base.Equals(other) && ReadAddress == other.ReadAddress && ReadQuantity == other.ReadQuantity &&
-                   WriteAddress == other.WriteAddress && WriteValues.SequenceEqual(other.WriteValues);
+                   WriteAddress == other.WriteAddress && Utils.EnumerableHlp.EnumEquals(WriteValues, other.WriteValues);
         }
 
         public override int GetHashCode()
@@ -62,7 +62,7 @@ namespace Modbus
                 hashCode = (hashCode*397) ^ ReadAddress.GetHashCode();
                 hashCode = (hashCode*397) ^ ReadQuantity.GetHashCode();
                 hashCode = (hashCode*397) ^ WriteAddress.GetHashCode();
-                hashCode = (hashCode*397) ^ (WriteValues != null ? WriteValues.GetHashCode() : 0);
+                hashCode = (hashCode*397) ^ (WriteValues != null ? WriteValues.Length : 0);
                 return hashCode;
             }
         }

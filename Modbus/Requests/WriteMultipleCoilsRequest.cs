@@ -65,14 +65,14 @@ namespace Modbus
 
         protected bool Equals(WriteMultipleCoilsRequest other)
         {
-            return base.Equals(other) && StartAddress == other.StartAddress && Values.SequenceEqual(other.Values);
+            return base.Equals(other) && StartAddress == other.StartAddress && Values.EnumEquals(other.Values);
         }
 
         public override int GetHashCode()
         {
             var hashCode = base.GetHashCode();
             hashCode = (hashCode*397) ^ StartAddress.GetHashCode();
-            hashCode = (hashCode*397) ^ (Values != null ? Values.GetHashCode() : 0);
+            hashCode = (hashCode*397) ^ (Values != null ? Values.Length : 0);
             return hashCode;
         }
 

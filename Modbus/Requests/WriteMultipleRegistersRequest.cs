@@ -44,7 +44,7 @@ namespace Modbus
 
         protected bool Equals(WriteMultipleRegistersRequest other)
         {
-            return base.Equals(other) && StartAddress == other.StartAddress && Values.SequenceEqual(other.Values);
+            return base.Equals(other) && StartAddress == other.StartAddress && Utils.EnumerableHlp.EnumEquals(Values, other.Values);
         }
 
         public override int GetHashCode()
@@ -53,7 +53,7 @@ namespace Modbus
             {
                 int hashCode = base.GetHashCode();
                 hashCode = (hashCode*397) ^ StartAddress.GetHashCode();
-                hashCode = (hashCode*397) ^ (Values != null ? Values.GetHashCode() : 0);
+                hashCode = (hashCode*397) ^ (Values != null ? Values.Length : 0);
                 return hashCode;
             }
         }

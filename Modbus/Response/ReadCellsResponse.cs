@@ -35,7 +35,7 @@ namespace Modbus
         public override int GetHashCode()
         {
             int hashCode = base.GetHashCode();
-            hashCode = (hashCode*397) ^ (Values != null ? Values.GetHashCode() : 0);
+            hashCode = (hashCode*397) ^ (Values != null ? Values.Length : 0);
             return hashCode;
         }
     }

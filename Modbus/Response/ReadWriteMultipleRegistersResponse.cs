@@ -47,7 +47,7 @@ namespace Modbus
 
         public override int GetHashCode()
         {
-            return base.GetHashCode() * 397 ^ (Values != null ? Values.GetHashCode() : 0);
+            return base.GetHashCode() * 397 ^ (Values != null ? Values.Length : 0);
         }
     }
 }

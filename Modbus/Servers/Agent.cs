@@ -58,8 +58,9 @@ namespace Modbus.Servers
             }
             if (streamWrapper != null)
                 streamWrapper.Close();
-            if (_client != null)
-                _client.Close();
+            var client = _client;
+            if (client != null)
+                client.Close();
         }
 
         public void Stop()

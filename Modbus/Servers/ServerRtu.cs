@@ -186,7 +186,7 @@ namespace Modbus.Servers
                            { FunctionCodeEnum.WriteSingleCoil, new RequestDescriptor(5) },
                            { FunctionCodeEnum.WriteSingleRegister, new RequestDescriptor(5) },
                            { FunctionCodeEnum.ReadExceptionStatus, new RequestDescriptor(1) },
-                           { FunctionCodeEnum.Diagnostic, new RequestDescriptor(3) },
+                           { FunctionCodeEnum.Diagnostic, new RequestDescriptor(5) },
                            { FunctionCodeEnum.GetComEventCounter, new RequestDescriptor(1) },
                            { FunctionCodeEnum.GetComEventLog, new RequestDescriptor(1) },
                            { FunctionCodeEnum.WriteMultipleCoils, new RequestDescriptor(5, true) },
