@@ -12,6 +12,8 @@ namespace ManagementPanel.Dialogs
         public PlantTemplateDescriptionDialog()
         {
             InitializeComponent();
+            PlantTemplateDescriptions = new ObservableCollection<PlantTemplateDescription>();
+            SelectedPlantDescription = new AddPlantDescriptionForm();
         }
 
         public readonly static DependencyProperty PlantTemplateDescriptionsProperty =

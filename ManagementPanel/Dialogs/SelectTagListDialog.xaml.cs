@@ -32,6 +32,7 @@ namespace ManagementPanel.Dialogs
         public SelectTagListDialog()
         {
             InitializeComponent();
+            TagLists = new ObservableCollection<TagListDescription>();
         }
 
         public void Initialize(IEnumerable<TagListDescription> tagLists)

@@ -45,7 +45,7 @@ namespace ManagementPanel.WizardModbus.Steps
             {
                 int hashCode = (Name != null ? Name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ Id.GetHashCode();
-                hashCode = (hashCode * 397) ^ (Content != null ? Content.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (Content != null ? Content.Length : 0);
                 return hashCode;
             }
         }
@@ -140,7 +140,7 @@ namespace ManagementPanel.WizardModbus.Steps
             {
                 SearchDevices();
                 ReadDevices();
-                SelectedDeviceTags = DeviceTagValues.First().Value;
+                if (DeviceTagValues.Count != 0) SelectedDeviceTags = DeviceTagValues.First().Value;
                 GetComPortsVisualModel();
             }
             catch (FaultException<OperationFault> ex)
