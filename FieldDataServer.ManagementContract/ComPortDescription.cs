@@ -90,7 +90,7 @@ namespace FieldDataServer.ManagementContract
             hashCode = (hashCode * 397) ^ (int)Parity;
             hashCode = (hashCode * 397) ^ (int)StopBits;
             hashCode = (hashCode * 397) ^ WriteTimeout;
-            hashCode = (hashCode * 397) ^ (DeviceDescriptions != null ? DeviceDescriptions.GetHashCode() : 0);
+            hashCode = (hashCode * 397) ^ (DeviceDescriptions != null ? DeviceDescriptions.Length : 0);
             return hashCode;
         }
 
