@@ -217,7 +217,7 @@ namespace OpcWorking
                 throw ExcptnHlp.OperationFaultException("UpdateSubscription",
                     String.Format("Подписка {0} не может быть обновлена т.к. находится в состоянии {1}", 
                     subscription.Name,
-                    subscription.State));
+                    actualSubscription.State));
             }
 
             actualSubscription.TagDescriptions = subscription.TagDescriptions;
