@@ -57,6 +57,7 @@ namespace FieldResident
 			}
 
 		    ChannelCleaner.CloseChannel(client);
+		    ChannelCleaner.CloseChannel(cf);
 
 			return plantDescriptions
 				.Where(p => p.State == PlantDescription.StateEnum.Started)
@@ -87,6 +88,7 @@ namespace FieldResident
 				}
 			}
 			ChannelCleaner.CloseChannel(client);
+			ChannelCleaner.CloseChannel(cf);
 			return residentId;
 		}
 	}
