@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using Utils;
 
 namespace FieldDataServiceContract
 {
@@ -33,7 +34,7 @@ namespace FieldDataServiceContract
         protected bool Equals(ComplexCommand other)
         {
             return String.Equals(Name, other.Name) && 
-                Commands.SequenceEqual(other.Commands) && 
+                Commands.EnumEquals(other.Commands) && 
                 ExecuteMode == other.ExecuteMode;
         }
 
@@ -50,7 +51,7 @@ namespace FieldDataServiceContract
             unchecked
             {
                 int hashCode = (Name != null ? Name.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (Commands != null ? Commands.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (Commands != null ? Commands.Count : 0);
                 hashCode = (hashCode * 397) ^ (int) ExecuteMode;
                 return hashCode;
             }
