@@ -82,9 +82,9 @@ namespace FieldDataServer
         {
             unchecked
             {
-                var hashCode = (SubscriptionProjects != null ? SubscriptionProjects.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (PlantDescriptions != null ? PlantDescriptions.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (MNodes != null ? MNodes.GetHashCode() : 0);
+                var hashCode = (SubscriptionProjects != null ? SubscriptionProjects.Length : 0);
+                hashCode = (hashCode * 397) ^ (PlantDescriptions != null ? PlantDescriptions.Length : 0);
+                hashCode = (hashCode * 397) ^ (MNodes != null ? MNodes.Length : 0);
                 return hashCode;
             }
         }
